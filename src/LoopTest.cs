@@ -318,20 +318,20 @@ namespace CybeZo
 
             // label1
             this.label1.AutoSize = true;
-            this.label1.Location = new Point(15, 17);
+            this.label1.Location = new System.Drawing.Point(15, 17);
             this.label1.Name = "label1";
             this.label1.Size = new Size(61, 13);
             this.label1.TabIndex = 0;
             this.label1.Text = "IP Address:";
 
             // txtIpAddress
-            this.txtIpAddress.Location = new Point(89, 15);
+            this.txtIpAddress.Location = new System.Drawing.Point(89, 15);
             this.txtIpAddress.Name = "txtIpAddress";
             this.txtIpAddress.Size = new Size(108, 20);
             this.txtIpAddress.TabIndex = 1;
 
             // btnStart
-            this.btnStart.Location = new Point(18, 284);
+            this.btnStart.Location = new System.Drawing.Point(18, 284);
             this.btnStart.Name = "btnStart";
             this.btnStart.Size = new Size(81, 26);
             this.btnStart.TabIndex = 2;
@@ -340,7 +340,7 @@ namespace CybeZo
             this.btnStart.Click += new EventHandler(this.btnStart_Click);
 
             // btnStop
-            this.btnStop.Location = new Point(116, 284);
+            this.btnStop.Location = new System.Drawing.Point(116, 284);
             this.btnStop.Name = "btnStop";
             this.btnStop.Size = new Size(81, 26);
             this.btnStop.TabIndex = 3;
@@ -349,7 +349,7 @@ namespace CybeZo
             this.btnStop.Click += new EventHandler(this.btnStop_Click);
 
             // btnConnect
-            this.btnConnect.Location = new Point(212, 10);
+            this.btnConnect.Location = new System.Drawing.Point(212, 10);
             this.btnConnect.Name = "btnConnect";
             this.btnConnect.Size = new Size(75, 28);
             this.btnConnect.TabIndex = 4;
@@ -359,34 +359,34 @@ namespace CybeZo
 
             // label2
             this.label2.AutoSize = true;
-            this.label2.Location = new Point(15, 52);
+            this.label2.Location = new System.Drawing.Point(15, 52);
             this.label2.Name = "label2";
             this.label2.Size = new Size(57, 13);
             this.label2.TabIndex = 5;
             this.label2.Text = "Command:";
 
             // txtCommand
-            this.txtCommand.Location = new Point(89, 49);
+            this.txtCommand.Location = new System.Drawing.Point(89, 49);
             this.txtCommand.Name = "txtCommand";
             this.txtCommand.Size = new Size(196, 20);
             this.txtCommand.TabIndex = 6;
 
             // label3
             this.label3.AutoSize = true;
-            this.label3.Location = new Point(15, 86);
+            this.label3.Location = new System.Drawing.Point(15, 86);
             this.label3.Name = "label3";
             this.label3.Size = new Size(65, 13);
             this.label3.TabIndex = 7;
             this.label3.Text = "Loop Count:";
 
             // txtLoopCnt
-            this.txtLoopCnt.Location = new Point(89, 83);
+            this.txtLoopCnt.Location = new System.Drawing.Point(89, 83);
             this.txtLoopCnt.Name = "txtLoopCnt";
             this.txtLoopCnt.Size = new Size(73, 20);
             this.txtLoopCnt.TabIndex = 8;
 
             // txtReturn
-            this.txtReturn.Location = new Point(92, 117);
+            this.txtReturn.Location = new System.Drawing.Point(92, 117);
             this.txtReturn.Multiline = true;
             this.txtReturn.Name = "txtReturn";
             this.txtReturn.Size = new Size(192, 111);
@@ -394,7 +394,7 @@ namespace CybeZo
 
             // label4
             this.label4.AutoSize = true;
-            this.label4.Location = new Point(15, 120);
+            this.label4.Location = new System.Drawing.Point(15, 120);
             this.label4.Name = "label4";
             this.label4.Size = new Size(42, 13);
             this.label4.TabIndex = 10;
@@ -402,14 +402,14 @@ namespace CybeZo
 
             // label5
             this.label5.AutoSize = true;
-            this.label5.Location = new Point(15, 241);
+            this.label5.Location = new System.Drawing.Point(15, 241);
             this.label5.Name = "label5";
             this.label5.Size = new Size(32, 13);
             this.label5.TabIndex = 11;
             this.label5.Text = "Error:";
 
             // txtError
-            this.txtError.Location = new Point(54, 238);
+            this.txtError.Location = new System.Drawing.Point(54, 238);
             this.txtError.Name = "txtError";
             this.txtError.Size = new Size(231, 20);
             this.txtError.TabIndex = 12;

@@ -315,6 +315,7 @@ namespace CybeZo
                   control.tempPoint[tt].cppn[nn].point[mm].channel[ll].DeviceNum = nDevices[ll];
                   control.tempPoint[tt].cppn[nn].point[mm].channel[ll].ModuleNum = nModules[ll];
                   control.tempPoint[tt].cppn[nn].point[mm].channel[ll].PortNum = nPorts[ll];
+                  int.TryParse(testDef.sModSn[nDevices[ll], nModules[ll]], out control.tempPoint[tt].cppn[nn].point[mm].channel[ll].ModuleSn);
                   control.tempPoint[tt].cppn[nn].point[mm].channel[ll].fFsp = fFsp[ll];
                   control.tempPoint[tt].cppn[nn].point[mm].channel[ll].fTol = fTol[ll];
                 }
@@ -358,6 +359,7 @@ namespace CybeZo
                   control.tempPoint[tt].cppp[nn].point[mm].channel[ll].DeviceNum = nDevices[ll];
                   control.tempPoint[tt].cppp[nn].point[mm].channel[ll].ModuleNum = nModules[ll];
                   control.tempPoint[tt].cppp[nn].point[mm].channel[ll].PortNum = nPorts[ll];
+                  int.TryParse(testDef.sModSn[nDevices[ll], nModules[ll]], out control.tempPoint[tt].cppp[nn].point[mm].channel[ll].ModuleSn);
                   control.tempPoint[tt].cppp[nn].point[mm].channel[ll].fFsp = fFsp[ll];
                   control.tempPoint[tt].cppp[nn].point[mm].channel[ll].fTol = fTol[ll];
                 }
@@ -413,6 +415,7 @@ namespace CybeZo
               control.tempPoint[0].cppn[nn].point[mm].channel[ll].DeviceNum = nDevices[ll];
               control.tempPoint[0].cppn[nn].point[mm].channel[ll].ModuleNum = nModules[ll];
               control.tempPoint[0].cppn[nn].point[mm].channel[ll].PortNum = nPorts[ll];
+              int.TryParse(testDef.sModSn[nDevices[ll], nModules[ll]], out control.tempPoint[0].cppn[nn].point[mm].channel[ll].ModuleSn);
               control.tempPoint[0].cppn[nn].point[mm].channel[ll].fFsp = fFsp[ll];
               control.tempPoint[0].cppn[nn].point[mm].channel[ll].fTol = fTol[ll];
             }
@@ -458,6 +461,7 @@ namespace CybeZo
               control.tempPoint[0].cppp[nn].point[mm].channel[ll].DeviceNum = nDevices[ll];
               control.tempPoint[0].cppp[nn].point[mm].channel[ll].ModuleNum = nModules[ll];
               control.tempPoint[0].cppp[nn].point[mm].channel[ll].PortNum = nPorts[ll];
+              int.TryParse(testDef.sModSn[nDevices[ll], nModules[ll]], out control.tempPoint[0].cppp[nn].point[mm].channel[ll].ModuleSn);
               control.tempPoint[0].cppp[nn].point[mm].channel[ll].fFsp = fFsp[ll];
               control.tempPoint[0].cppp[nn].point[mm].channel[ll].fTol = fTol[ll];
             }
@@ -853,9 +857,9 @@ namespace CybeZo
 
 
 
-      // The sort swaps tags together with the values, so each bAbs flag stays with its own
-      // pressure.
-      bubbleSort(pseudoP, nUPP, tags);
+      // The sort swaps tags and bGauge together with the values, so each bAbs and bGauge flag
+      // stays with its own pressure.
+      bubbleSort(pseudoP, nUPP, tags, bGauge);
 
       for (p=0;p<nUPP;p++)
       {
@@ -1096,7 +1100,7 @@ namespace CybeZo
 
     }
 
-    private void bubbleSort(float [] numbers, int array_size, bool[] tags)
+    private void bubbleSort(float [] numbers, int array_size, bool[] tags, bool[] tags2)
     {
       int i, j;
       float temp;
@@ -1116,6 +1120,9 @@ namespace CybeZo
            tags[j-1] = tags[j];
 	       numbers[j] = temp;
            tags[j] = btemp;
+           btemp = tags2[j-1];
+           tags2[j-1] = tags2[j];
+           tags2[j] = btemp;
 	    }
 	 }
       }

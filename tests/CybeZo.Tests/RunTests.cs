@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using CybeZo.Stubs;
+using Xunit;
+
+namespace CybeZo.Tests
+{
+    /// <summary>
+    /// The program's own device, calibrator and run code against the stand-ins of
+    /// stubs/bench.cfg.
+    /// </summary>
+    public class RunTests
+    {
+        public RunTests()
+        {
+            Stand.BenchUp();
+        }
+
+        private static string Log(string sDir, string sName)
+        {
+            return File.ReadAllText(Path.Combine(sDir, sName));
+        }
+
+        private static CalPressPoint OnePoint(string sTarget, int nPort)
+        {
+            Channel channel = new Channel { DeviceNum = 0, ModuleNum = 1, PortNum = nPort };
+            return new CalPressPoint { bPos = true, nNumPts = 1, point = new[] { new Point { TargetPress = sTarget, nNumChan = 1, channel = new[] { channel } } } };
+        }
+
+        [Fact]
+        public void DeviceKeepsItsSettingsAndScansTheAppliedPressure()
+        {
+            string sDir = Stand.Copy("FieldRad"), sErrorMsg = "";
+            FileSupport fileSupport = new FileSupport();
+            fileSupport.SetBaseDir(sDir);
+            ActionProgress prog = new ActionProgress();
+            TestDef testDef = new TestDef();
+            Assert.True(new SetUpTest().ReadFile(Path.Combine(sDir, "FieldRad.td"), testDef, ref sErrorMsg));
+            Device[] dev = { new Device(fileSupport, prog) };
+            Assert.True(dev[0].Open(testDef.sDevType, testDef.sIpAdd[0]));
+            dev[0].GetListP(0, testDef, prog);
+            Assert.Equal("4102", testDef.sModSn[0, 1]);
+            dev[0].GetOriginalSettings(testDef);
+            dev[0].NewSettings(0, testDef);
+
+            Calibrator calibrator = new Calibrator(fileSupport, prog, Path.Combine(sDir, "CalNet15.cd"), testDef, dev, new Unit(), true);
+            CalPressPoint cpp = OnePoint("10", 2);
+            calibrator.SetPress(cpp, 0);
+            dev[0].GetData(0, 0, cpp, false, testDef, calibrator);
+            Assert.Equal(10, Convert.ToSingle(cpp.point[0].ActPress), 3);
+            // The stand-in's tables are off by 0.3 % until a calibration is saved.
+            Assert.InRange(cpp.point[0].channel[0].fData, 9.99, 10.04);
+            Assert.Equal(25, cpp.point[0].channel[0].fTemp, 1);
+
+            Scanner rad = Stand.Scanner("127.0.0.5");
+            Assert.Equal("PSI", rad.Value("UNITSCAN"));
+            dev[0].ReplaceOriginalSettings(testDef);
+            Assert.Equal(new[] { "KPA", "1", "0" }, new[] { rad.Value("UNITSCAN"), rad.Value("EU"), rad.Value("ZC") });
+            calibrator.Close();
+            dev[0].Close();
+            Assert.DoesNotContain("timeout", Log(sDir, "PressCalGen.log"));
+        }
+
+        /// <summary>
+        /// Main's run of the field calibration sample: reports, the field-cal engine's table
+        /// uploaded and filled, and the save of the ticked device.
+        /// </summary>
+        [Fact]
+        public void FieldCalibrationRunsFromStartToEnd()
+        {
+            string sDir = Stand.Copy("FieldRad");
+            Scanner rad = Stand.Scanner("127.0.0.5");
+            int nFrom = rad.lstRcv.Count, nSaves = rad.nSaves;
+            Stand.Ui(delegate
+            {
+                Main main = new Main();
+                main.Show();
+                main.OpenTest(Path.Combine(sDir, "FieldRad.td"));
+                Button btnStart = Stand.Find<Button>(main, "btnStart");
+                btnStart.PerformClick();
+                Stand.Pump(() => btnStart.Enabled, 900, delegate
+                {
+                    foreach (SaveSelect saveSelect in Stand.Open<SaveSelect>()) Stand.Find<Button>(saveSelect, "btnDone").PerformClick();
+                });
+                main.Close();
+            });
+
+            string[] sAr = File.ReadAllLines(Directory.GetFiles(sDir, "Ar*.CSV").Single());
+            string[] sVal = File.ReadAllLines(Directory.GetFiles(sDir, "Val*.CSV").Single());
+            Assert.Equal("As Received Report", sAr[1]);
+            // 16 ports at -5 and 5 psi, all within tolerance after the calibration.
+            Assert.Equal(32, sVal.Skip(8).Count());
+            Assert.All(sVal.Skip(8), s => Assert.Matches("^410[12],[1-8],15.0000,-?5.0000,-?5.00[0-9]{2},", s));
+            Assert.All(sVal.Skip(8), s => Assert.DoesNotContain("****", s));
+            Assert.True(File.Exists(Path.Combine(sDir, "M4102_Val.CSV")));
+
+            List<string> lstRcv = rad.lstRcv.Skip(nFrom).ToList();
+            int nInsert = lstRcv.FindIndex(s => s.StartsWith("INSERT") && s.Contains(" 4102-8 -10.00000 "));
+            int nFill = lstRcv.IndexOf("FILL");
+            Assert.InRange(nInsert, 0, nFill);
+            Assert.Equal("SAVE", lstRcv.Last(s => s == "SAVE" || s.StartsWith("INSERT")));
+            Assert.Equal(nSaves + 1, rad.nSaves);
+            Assert.DoesNotContain("timeout", Log(sDir, "PressCalGen.log"));
+        }
+
+        [Fact]
+        public void RunStopsWithAMessageWhenADeviceDoesNotOpen()
+        {
+            string sDir = Stand.Copy("FieldRad");
+            string sTest = Path.Combine(sDir, "FieldRad.td");
+            File.WriteAllText(sTest, File.ReadAllText(sTest).Replace("127.0.0.5", "127.0.0.9"));
+            Stand.Ui(delegate
+            {
+                Main main = new Main();
+                main.Show();
+                main.OpenTest(sTest);
+                Button btnStart = Stand.Find<Button>(main, "btnStart");
+                btnStart.PerformClick();
+                string sShown = "";
+                Stand.Pump(() => btnStart.Enabled, 60, delegate
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Text == "Calibration stopped").ToList())
+                    {
+                        sShown = f.Text;
+                        f.Close();
+                    }
+                });
+                Assert.Equal("Calibration stopped", sShown);
+                Assert.True(Stand.Find<Button>(main, "btnOpenTest").Enabled);
+                main.Close();
+            });
+            Assert.Contains("Could not open device 127.0.0.9", Log(sDir, "ErrorGen.log"));
+            Assert.DoesNotContain("Zero", Log(sDir, "PressCalGen.log"));
+        }
+
+        /// <summary>
+        /// A manual calibrator asks for the barometer and the reading in Main's dialogs and
+        /// waits for Next on each.
+        /// </summary>
+        [Fact]
+        public void ManualCalibratorTakesTheOperatorsReadings()
+        {
+            string sDir = Stand.Copy("ManualDsa"), sErrorMsg = "";
+            FileSupport fileSupport = new FileSupport();
+            fileSupport.SetBaseDir(sDir);
+            TestDef testDef = new TestDef();
+            new SetUpTest().ReadFile(Path.Combine(sDir, "ManualDsa.td"), testDef, ref sErrorMsg);
+            Calibrator calibrator = new Calibrator(fileSupport, new ActionProgress(), Path.Combine(sDir, "CalMan15.cd"), testDef, new Device[8], new Unit(), true);
+            CalPressPoint cpp = OnePoint("10", 2);
+            Stand.Ui(delegate
+            {
+                Main main = new Main();
+                main.Show();
+                Thread worker = new Thread(delegate () { calibrator.SetPressManCal(main, cpp, 0, false); });
+                worker.Start();
+                string[] sReadings = { "14.7", "x", "24.69" };
+                int nNext = 0;
+                Stand.Pump(() => !worker.IsAlive, 20, delegate
+                {
+                    Form dialog = nNext == 0 ? (Form)main.manGetBaro : main.manGetPress;
+                    if (dialog.Visible && nNext < 3)
+                    {
+                        Stand.Find<TextBox>(dialog, "txtPress").Text = sReadings[nNext++];
+                        Stand.Find<Button>(dialog, "btnNext").PerformClick();
+                    }
+                });
+                // "x" is no reading: Next keeps the dialog and the run waiting.
+                Assert.Equal(3, nNext);
+                Assert.Contains("apply 24.700", Stand.Find<Label>(main.manGetPress, "labPoint").Text);
+                Assert.Contains("Port 3", Stand.Find<Label>(main.manGetPress, "labPoint").Text);
+                main.Close();
+            });
+            Assert.Equal(9.99, Convert.ToSingle(cpp.point[0].ActPress), 2);
+        }
+    }
+}
