@@ -14,7 +14,7 @@ namespace CybeZo
         private EventWaitHandle evNext;
         private float fPress;
 
-        private Label label1;
+        protected Label label1;
         private TextBox txtPress;
         private Button btnNext;
 
@@ -54,20 +54,20 @@ namespace CybeZo
             // 
             // label1
             // 
-            this.label1.Location = new System.Drawing.Point(12, 15);
+            this.label1.Location = new System.Drawing.Point(12, 52);
             this.label1.Size = new Size(300, 18);
             this.label1.Name = "label1";
             this.label1.Text = "Barometer or offset pressure reading:";
             // 
             // txtPress
             // 
-            this.txtPress.Location = new System.Drawing.Point(12, 40);
+            this.txtPress.Location = new System.Drawing.Point(12, 74);
             this.txtPress.Size = new Size(120, 20);
             this.txtPress.Name = "txtPress";
             // 
             // btnNext
             // 
-            this.btnNext.Location = new System.Drawing.Point(160, 38);
+            this.btnNext.Location = new System.Drawing.Point(160, 72);
             this.btnNext.Size = new Size(75, 23);
             this.btnNext.Name = "btnNext";
             this.btnNext.Text = "Next";
@@ -78,7 +78,7 @@ namespace CybeZo
             this.AcceptButton = this.btnNext;
             // No close box: only Next takes the dialog away, with a reading.
             this.ControlBox = false;
-            this.ClientSize = new Size(320, 80);
+            this.ClientSize = new Size(380, 110);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.txtPress);
             this.Controls.Add(this.btnNext);
