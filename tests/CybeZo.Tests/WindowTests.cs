@@ -76,7 +76,7 @@ namespace CybeZo.Tests
                 string sAsked = "";
                 Action answer = delegate
                 {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Text != "" && f.Text != setUpCal.Text).ToList())
+                    foreach (Form f in Stand.Open<Form>().Where(f => f != setUpCal))
                     {
                         sAsked += f.Text + ";";
                         f.Close();
