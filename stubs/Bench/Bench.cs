@@ -38,16 +38,6 @@ namespace CybeZo.Stubs
         public float fTempM = 32767;    // DSA temperature: counts = TEMPB + TEMPM * degC.
         public float fTempB;
         public SortedDictionary<int, float[]> dictTemp = new SortedDictionary<int, float[]>();  // SET TEMP points: degC, counts.
-
-        public Chan Copy()
-        {
-            // Entries are never changed once made, so the lists can share them.
-            Chan c = (Chan)MemberwiseClone();
-            c.lstTable = new List<Entry>(lstTable);
-            c.lstActive = new List<Entry>(lstActive);
-            c.dictTemp = new SortedDictionary<int, float[]>(dictTemp);
-            return c;
-        }
     }
 
     /// <summary>
@@ -70,8 +60,6 @@ namespace CybeZo.Stubs
         private Dictionary<string, string> dictValue = new Dictionary<string, string>();
         private List<string> lstChan1 = new List<string>();     // Enclosure scan list, "slot-port".
         private int nFrame;
-        private Dictionary<string, string> dictFlashValue;
-        private Dictionary<string, Chan> dictFlashChan;
 
         public Scanner(string pKind, string pAddress, Dictionary<string, string> dictArg)
         {
@@ -102,7 +90,6 @@ namespace CybeZo.Stubs
                 }
             }
             DefaultSettings(Arg(dictArg, "version", bDsa ? "1.23" : "5.10"));
-            Flash(true);
         }
 
         private static string Arg(Dictionary<string, string> dictArg, string sKey, string sDefault)
@@ -121,7 +108,7 @@ namespace CybeZo.Stubs
             {
                 c.lstTable.Add(new Entry { fTemp = 25, fPress = fPress * 1.003f, nCounts = (int)Math.Round(Bench.Counts(c, fPress, 25)) });
             }
-            c.lstActive = c.Copy().lstTable;
+            c.lstActive = new List<Entry>(c.lstTable);
             dictChan[sKey] = c;
         }
 
@@ -165,23 +152,6 @@ namespace CybeZo.Stubs
             for (int ch = 0; ch < 16; ch++) Def("L", "PMIN" + ch, "-15.0000");
             Def("B", "BARO", Bench.fAtm.ToString("F4"));
             Def("N", "NEGCAL", "1");
-        }
-
-        /// <summary>
-        /// SAVE writes the settings, tables and zeros to flash; REBOOT reads them back.
-        /// </summary>
-        private void Flash(bool bSave)
-        {
-            if (bSave)
-            {
-                dictFlashValue = new Dictionary<string, string>(dictValue);
-                dictFlashChan = dictChan.ToDictionary(kv => kv.Key, kv => kv.Value.Copy());
-            }
-            else
-            {
-                dictValue = new Dictionary<string, string>(dictFlashValue);
-                dictChan = dictFlashChan.ToDictionary(kv => kv.Key, kv => kv.Value.Copy());
-            }
         }
 
         public string Value(string sName)
@@ -230,7 +200,7 @@ namespace CybeZo.Stubs
                     }
                     return "";
                 case "FILL":
-                    foreach (Chan c in dictChan.Values) c.lstActive = c.Copy().lstTable;
+                    foreach (Chan c in dictChan.Values) c.lstActive = new List<Entry>(c.lstTable);
                     return "";
                 case "CALZ":
                 case "CALB":
@@ -244,11 +214,7 @@ namespace CybeZo.Stubs
                 case "SCAN":
                     return Scan();
                 case "SAVE":
-                    Flash(true);
                     nSaves++;
-                    return "";
-                case "REBOOT":
-                    Flash(false);
                     return "";
                 default:
                     // CALCTEMP, LOGIN and anything unknown: the prompt alone.
