@@ -78,7 +78,7 @@ namespace CybeZo
             this.AcceptButton = this.btnNext;
             // No close box: only Next takes the dialog away, with a reading.
             this.ControlBox = false;
-            this.ClientSize = new Size(380, 110);
+            this.ClientSize = new Size(380, 130);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.txtPress);
             this.Controls.Add(this.btnNext);
