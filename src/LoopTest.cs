@@ -96,6 +96,8 @@ namespace CybeZo
                 // Stream is closed before the client; both are dropped and ConnOpen is cleared so
                 // the next Connect makes new objects.
                 t.Close(); 
+                s = null;
+                t = null;
                 ConnOpen = false;
             }
         }

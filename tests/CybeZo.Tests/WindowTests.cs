@@ -141,6 +141,15 @@ namespace CybeZo.Tests
                 Stand.Find<Button>(loopTest, "btnStop").PerformClick();
                 Assert.Equal("", txtError.Text);
                 Assert.Contains("STATUS: READY", Stand.Find<TextBox>(loopTest, "txtReturn").Text);
+
+                // After Disconnect, Start gets nothing back as before any Connect, and Connect works again.
+                Stand.Find<Button>(loopTest, "btnConnect").PerformClick();
+                Assert.Equal("No connection", loopTest.Text);
+                Stand.Find<Button>(loopTest, "btnStart").PerformClick();
+                Stand.Pump(() => txtError.Text != "", 10);
+                Assert.Equal("Null return string", txtError.Text);
+                Stand.Find<Button>(loopTest, "btnConnect").PerformClick();
+                Assert.Equal("Connected to 127.0.0.2", loopTest.Text);
                 loopTest.Close();
             });
         }
