@@ -102,15 +102,14 @@ namespace CybeZo
                     try
                     {
                         t = new TcpClient();
-                        // The port goes through Int16, so any port number above 32767 throws here
-                        // and is caught as a failed open.
-                        t.Connect(calDef.sNetIp, (int)Convert.ToInt16(calDef.sNetPort));
+                        t.Connect(calDef.sNetIp, Convert.ToInt32(calDef.sNetPort));
                         s = t.GetStream();
                         ConnOpen = true;
                     }
                     catch (Exception e) //IO pot does not exist
                     {
                         fileSupport.ErrorLog("CAL", "Open " + calDef.sNetIp + " Ex " + e.ToString());
+                        t.Close();
                         ConnOpen = false;
                         return false;
                     }
@@ -164,6 +163,7 @@ namespace CybeZo
             catch (Exception e)
             {
                 fileSupport.ErrorLog("CAL", "Open " + sIpAdd + " Ex " + e.ToString());
+                t.Close();
                 ConnOpen = false;
                 return false;
             }
@@ -349,11 +349,11 @@ namespace CybeZo
                 {
                     Snd("STABLE?", 100, false);
                     string[] sData = Rcv();
-                    // Rcv can return null, or a first line that is null, and then this line
-                    // throws.
-                    fileSupport.Log("CAL", "Stable returned " + sData[0]);
+                    // A timed out read (null, or a null first line) counts as not stable.
+                    string sStable = (sData == null || sData[0] == null) ? "" : sData[0];
+                    fileSupport.Log("CAL", "Stable returned " + sStable);
 
-                    if (sData[0].IndexOf("Y", StringComparison.OrdinalIgnoreCase) != -1)
+                    if (sStable.IndexOf("Y", StringComparison.OrdinalIgnoreCase) != -1)
                     {
                         fileSupport.Log("CAL", "Cal is stable " + nCheckStable.ToString());
                         nCheckStable = nCheckStable + 1;
@@ -557,11 +557,13 @@ namespace CybeZo
             fileSupport.Log("CAL", "Cal type is " + calDef.sType);
             if (calDef.sType == "Automatic Absolute (SPC3000)" ||
                 calDef.sType == "Automatic Gauge / Differential (SPC3000)" ||
-                calDef.sType  =="Automatic Gauge (SPC4000)")
+                calDef.sType  =="Automatic Gauge (SPC4000)" ||
+                calDef.sType == "Automatic Absolute (SPC4000)")
             {
-                // SPC3000 calibrators with full scale 15 or below re-measure the offset at every
-                // point. SPC4000, and full scale above 15, measure it only at point 0; later
-                // points copy point 0's offset, so point 0 must run first.
+                // SPC3000 and absolute SPC4000 calibrators with full scale 15 or below re-measure
+                // the offset at every point. The gauge SPC4000, and full scale above 15, measure
+                // it only at point 0; later points copy point 0's offset, so point 0 must run
+                // first.
                 if ((Convert.ToSingle(calDef.sNpr) <= 15.0 && calDef.sType !="Automatic Gauge (SPC4000)" ) ||
                     (Convert.ToSingle(calDef.sNpr) > 15.0 && p == 0) ||
                     (calDef.sType=="Automatic Gauge (SPC4000)" && p==0))
@@ -570,9 +572,10 @@ namespace CybeZo
                     SetZero();
                     fZeroOffsetTotal = 0;
                     fActPress = 0;
+                    int nGood = 0;
                     // The offset is the mean of 5 reads. Example: reads 14.69, 14.70, 14.71,
-                    // 14.70, 14.70 give 14.70. A reply that cannot be parsed counts as 0 and pulls
-                    // the mean down.
+                    // 14.70, 14.70 give 14.70. A reply that cannot be parsed is left out of the
+                    // mean.
                     for (int i = 0; i < 5; i++)
                     {
                         if (calDef.sComm == "Network")
@@ -587,12 +590,16 @@ namespace CybeZo
                         }
                         string[] data = Rcv();
                         fActPress = ExtractPress(data);
-                        fZeroOffsetTotal = fZeroOffsetTotal + fActPress;
+                        if (!float.IsNaN(fActPress))
+                        {
+                            fZeroOffsetTotal = fZeroOffsetTotal + fActPress;
+                            nGood++;
+                        }
                         fileSupport.Log("CAL", "Zero offset pressure is " + fActPress.ToString("F3"));
                         prog.Title("Zero offset # " + (i + 1).ToString() + " pressure is " + fActPress.ToString("F3"));
 
                     }
-                    cpp.point[p].fOffset = fZeroOffsetTotal / 5;
+                    cpp.point[p].fOffset = fZeroOffsetTotal / nGood;
                 }
                 else
                 {
@@ -718,14 +725,13 @@ namespace CybeZo
                 fileSupport.Log("CAL", "Sample pressure is " + fPress[i].ToString() + " S " + i.ToString() + " P " + p.ToString());
                 prog.Title("Cal sample # " + (i + 1).ToString() + " pressure is " + fPress[i].ToString("N3"));
             }
-            cpp.point[p].ActPress = Avg(Convert.ToSingle(cpp.point[p].TargetPress),  fPress, nSampLen, cpp.point[p].bStabErr).ToString();
+            cpp.point[p].ActPress = Avg(Convert.ToSingle(cpp.point[p].TargetPress),  fPress, nSampLen, ref cpp.point[p].bStabErr).ToString();
             fileSupport.Log("CAL", "GetPress Avg pressure is " + cpp.point[p].ActPress);
         }
 
         /// <summary>
-        /// Returns the first space-separated token of the first line as a float. It returns 0 when
-        /// the reply is null or empty, or when the token is not a number, so a failed read cannot
-        /// be told apart from a zero reading.
+        /// Returns the first space-separated token of the first line as a float. It returns NaN,
+        /// and logs the error, when the reply is null or empty, or when the token is not a number.
         /// </summary>
         private float ExtractPress(string[] DataLines)
         {
@@ -739,37 +745,43 @@ namespace CybeZo
             }
             catch
             {
-                return 0;
+                fileSupport.ErrorLog("CAL", "No pressure in the calibrator's reply");
+                return float.NaN;
             }
         }
 
         /// <summary>
         /// The limits are the mean plus or minus (full scale × stab% / 100). Example: 100 × 0.05 /
         /// 100 = 0.05, so a mean of 50 gives 49.95 to 50.05. Samples outside the limits are only
-        /// logged. bError is passed by value, so the caller never sees a change to it.
+        /// logged and set bError. Samples that could not be read (NaN) are left out of the mean.
         /// </summary>
-        private float Avg(float fTgtPress, float[] fSamples,int nSampLen, bool bError)
+        private float Avg(float fTgtPress, float[] fSamples,int nSampLen, ref bool bError)
         {
             float fAvg = 0;
+            int nGood = 0;
             bError = false;
             for (int i = 0; i < nSampLen; i++)
             {
-                fAvg = fAvg + fSamples[i];
+                if (!float.IsNaN(fSamples[i]))
+                {
+                    fAvg = fAvg + fSamples[i];
+                    nGood++;
+                }
             }
-            fAvg = fAvg / nSampLen;
+            fAvg = fAvg / nGood;
             float fStbl = Convert.ToSingle(calDef.sNpr) * Convert.ToSingle(calDef.sStab) / 100;
-            // The limits are built from |mean|, so for a negative mean they sit around the
-            // positive value.
-            float fHnnErr = Math.Abs(fAvg) + Math.Abs(fStbl);
-            float fLnnErr = Math.Abs(fAvg) - Math.Abs(fStbl);
+            float fHnnErr = fAvg + Math.Abs(fStbl);
+            float fLnnErr = fAvg - Math.Abs(fStbl);
             for (int i = 0; i < nSampLen; i++)
             {
                 if (fSamples[i] > fHnnErr)
                 {
+                    bError = true;
                     fileSupport.ErrorLog("CAL", "Sample above limit  Sample " + i.ToString() + " Data " + fSamples[i].ToString()  + " Hi Limit " + fHnnErr.ToString() + " Target " + fTgtPress.ToString() + " Avg Press " + fAvg.ToString() + " StabPress " + fStbl.ToString());
                 }
                 if (fSamples[i] < fLnnErr)
                 {
+                    bError = true;
                     fileSupport.ErrorLog("CAL", "Sample below limit  Sample " + i.ToString() + " Data " + fSamples[i].ToString() + " Lo Limit " + fLnnErr.ToString() + " Target " + fTgtPress.ToString() + " Avg Press " + fAvg.ToString() + " StabPress " + fStbl.ToString());
                 }
             }
@@ -856,7 +868,7 @@ namespace CybeZo
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("CAL", "ERROR sending " + SndStr + " Ex " + e.ToString());
+                    Console.WriteLine("CAL ERROR sending " + SndStr + " Ex " + e.ToString());
                     fileSupport.Log("CAL", "ERROR sending " + SndStr + " Ex " + e.ToString());
                 }
 
@@ -1050,7 +1062,7 @@ namespace CybeZo
             }
             catch (Exception e)
             {
-                Console.WriteLine("DEV", "ERROR sending " + SndStr + " Ex " + e.ToString());
+                Console.WriteLine("DEV ERROR sending " + SndStr + " Ex " + e.ToString());
                 fileSupport.Log("DEV", "ERROR sending " + SndStr + " Ex " + e.ToString());
             }
         }
@@ -1101,7 +1113,8 @@ namespace CybeZo
 
         /// <summary>
         /// Keeps reading until it has at least nLines pieces. One read can go past nLines, and more
-        /// than 600 pieces would overflow the array. A timeout returns the lines gathered so far.
+        /// than 600 pieces would overflow the array. A timeout or a closed connection returns the
+        /// lines gathered so far.
         /// </summary>
         private string[] RcvDev(int nLines)
         {
@@ -1123,6 +1136,8 @@ namespace CybeZo
                 {
                     s.ReadTimeout = 2000;
                     Int32 i = s.Read(bytes, 0, 4096);
+                    // A closed connection reads 0 bytes and sends no more lines
+                    if (i == 0) break;
 
                     sSplits = System.Text.Encoding.ASCII.GetString(bytes, 0, i).Split('\r', '\n', '>', ';');
                     for (int k = 0; k < sSplits.Length; k++)

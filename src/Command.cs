@@ -178,6 +178,7 @@ namespace CybeZo
 				{
 					fileSupport.ErrorLog("DOD", "Could not open connection to ethernet " +
 						"CPM at address " + doDef.sDevIpAdd + " Ex " + ex.ToString());
+					t.Close();
 					ConnOpen = false;
 					return false;
 				}
@@ -226,18 +227,15 @@ namespace CybeZo
 					{
 						//use start seqn to start pump in UGC
 						fileSupport.Log("DOD", "Cal sequence 1 is " + doDef.sCalSeq1);
-						//make dwells into ms
-						int nDwell1 = (Convert.ToInt32(doDef.sCalDwell1)) * 1000;
-						int nDwell2 = (Convert.ToInt32(doDef.sCalDwell2)) * 1000;
-						int nDwell3 = (Convert.ToInt32(doDef.sPuDwell1)) * 1000;
-						int nDwell4 = (Convert.ToInt32(doDef.sPuDwell2)) * 1000;
+						//make dwells into ms where they are used, so a blank dwell of an unused
+						//sequence is never read
 						//start sequence
 						if(bOnOff)
 						{
 							Snd("START " + doDef.sCalSeq1, 200);
 							prog.Title("Waiting " + doDef.sCalDwell1 + 
 								" sec for sequence " + doDef.sCalSeq1);
-							prog.Delay(nDwell1);
+							prog.Delay(Convert.ToInt32(doDef.sCalDwell1) * 1000);
 							// The second sequence is optional and follows the same
 							// empty-or-leading-blank rule as the first.
 							if(doDef.sCalSeq2 != "" && doDef.sCalSeq2[0] != ' ')
@@ -245,7 +243,7 @@ namespace CybeZo
 								Snd("START " + doDef.sCalSeq2, 200);
 								prog.Title("Waiting " + doDef.sCalDwell2 + 
 									" sec for sequence " + doDef.sCalSeq2);
-								prog.Delay(nDwell2);
+								prog.Delay(Convert.ToInt32(doDef.sCalDwell2) * 1000);
 							}
 						}
 						else
@@ -253,13 +251,13 @@ namespace CybeZo
 							Snd("START " + doDef.sPuSeq1, 200);
 							prog.Title("Waiting " + doDef.sPuDwell1 + 
 								" sec for sequence " + doDef.sPuSeq1);
-							prog.Delay(nDwell3);
+							prog.Delay(Convert.ToInt32(doDef.sPuDwell1) * 1000);
 							if(doDef.sPuSeq2 != "" && doDef.sPuSeq2[0] != ' ')
 							{
 								Snd("START " + doDef.sPuSeq2, 200);
 								prog.Title("Waiting " + doDef.sPuDwell2 + 
 									" sec for sequence " + doDef.sPuSeq2);
-								prog.Delay(nDwell4);
+								prog.Delay(Convert.ToInt32(doDef.sPuDwell2) * 1000);
 							}
 						}
 					}
@@ -394,11 +392,13 @@ namespace CybeZo
 			try
 			{
 				// A single read can return several lines, so the count can pass nLines within one
-				// pass. The loop ends only on reaching nLines or when a read times out and throws.
+				// pass. The loop ends on reaching nLines, when a read times out and throws, or when
+				// the connection is closed.
 				while(nRetNdx < nLines)
 				{
 					s.ReadTimeout = 2000;   //ms
 					int nNumBytes = s.Read(data, 0, 4096);
+					if(nNumBytes == 0) break;
                     tData = System.Text.Encoding.ASCII.GetString(data, 0, nNumBytes);
                     rData = tData.Split(new Char[] { '\r', '\n', '>', ';' });
 

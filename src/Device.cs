@@ -87,6 +87,7 @@ namespace CybeZo
             catch (Exception e)
             {
                 fileSupport.ErrorLog("DEV", "Open " + sIpAdd + " Ex " + e.ToString());
+                t.Close();
                 ConnOpen = false;
                 return false;
             }
@@ -383,8 +384,7 @@ namespace CybeZo
                         while ((line = file.ReadLine()) != null)
                         {
                             // Parsed again for every line, so a non-numeric dwell fails on the
-                            // first line, after the file has been opened. The file is then left
-                            // open, because Close is skipped.
+                            // first line, after the file has been opened; the catch closes it.
                             iDwell = Convert.ToInt32(testDef.sUpLoadDwell);
                             Snd(line, iDwell);
                         }
@@ -393,6 +393,7 @@ namespace CybeZo
                     catch (Exception e)
                     {
                         fileSupport.ErrorLog("INFO", "Could not open file " + fnam + " Ex " + e.ToString());
+                        if (file != null) file.Close();
                     }
                 }
             }
@@ -695,11 +696,13 @@ namespace CybeZo
                                     " TV0 " + Y[0].ToString() +
                                     " TC1 " + X[1].ToString() +
                                     " TV1 " + Y[1].ToString());
-                                // A non-zero return from the fit is only logged, and M is still
-                                // used as it stands.
+                                // A failed fit leaves M as it was, so the channel gets the 1 and
+                                // 0 defaults rather than the previous channel's terms.
                                 if (lea.Calc(2, Y, X, 2, ref M) != 0)
                                 {
-                                    fileSupport.ErrorLog("DEV", "Least Squares fit");
+                                    fileSupport.ErrorLog("DEV", "Least Squares fit, using 1 and 0 defaults");
+                                    M[1] = 1.0;
+                                    M[0] = 0.0;
                                 }
                                 fTempGain[k1] = (float)M[1];
                                 fTempOffset[k1] = (float)M[0];
@@ -1118,12 +1121,11 @@ namespace CybeZo
                             fileSupport.ErrorLog("DEV", "Error splitting line Ex " + e.ToString());
                             continue;
                         }
-                        if (tokens.Length > 0)
+                        // A line with only one token is neither an INSERT nor a SET line and is
+                        // skipped.
+                        if (tokens.Length > 1)
                         {
                             string cmd = tokens[0];
-                            // A line with only one token makes this throw IndexOutOfRange. The
-                            // exception is not inside a try, so it escapes the method with the
-                            // file still open.
                             string ptr = tokens[1];
                             fileSupport.Log("DEV", "Cmd " + cmd + " P1 " + ptr);
                             try
@@ -1564,7 +1566,7 @@ namespace CybeZo
             string[] sDataLines = new string[500];
             string[] sModSn = new string[8];
             string fnam, line;
-            System.IO.StreamReader file;
+            System.IO.StreamReader file = null;
 
             fileSupport.Log("DEV", "Starting SetTable for device " + devNum.ToString() + " " + testDef.sDevType);
             try
@@ -1651,6 +1653,7 @@ namespace CybeZo
             }
             catch
             {
+                if (file != null) file.Close();
                 return false;
             }
             return true;
@@ -2598,8 +2601,8 @@ namespace CybeZo
         }
 
         /// <summary>
-        /// Keeps reading until nLines non-empty lines have arrived. Counts above 600 are refused
-        /// with null so that RcvDataLines2 cannot overflow.
+        /// Keeps reading until nLines non-empty lines have arrived or the connection is closed.
+        /// Counts above 600 are refused with null so that RcvDataLines2 cannot overflow.
         /// </summary>
         public string[] Rcv(int nLines)
     {
@@ -2621,8 +2624,9 @@ namespace CybeZo
             {
                 int iBufferSize = 4096; // Arbitrary buffer size
 
-                // Read Data
+                // Read Data; a closed connection reads 0 bytes and sends no more lines
                 int NumBytes = s.Read(buffer, 0, iBufferSize);
+                if (NumBytes == 0) break;
 
                 // Split data into lines
                 RcvDataLines1 = System.Text.Encoding.ASCII.GetString(buffer, 0, NumBytes).
@@ -2674,9 +2678,14 @@ namespace CybeZo
             {
                 return 1;
             }
-            else
+            else if (Convert.ToInt16(mod.s69Temps) == 2)
             {
                 return 2;
+            }
+            else
+            {
+                // Any other number reads the 0..72 span, as UploadDsaMBandInsert deletes it
+                return 0;
             }
         }
 
@@ -2695,11 +2704,12 @@ namespace CybeZo
             System.IO.StreamReader file;
             fnam = sFileName;
             fileSupport.Log("INFO", "Opening file " + fnam);
+            // The dwell is read before the file is opened, so a bad dwell leaves no file open
+            int iDwell = Convert.ToInt32(testDef.sUpLoadDwell);
             file = System.IO.File.OpenText(fnam);
             int j = 0;
             while ((line = file.ReadLine()) != null)
             {
-                int iDwell = Convert.ToInt32(testDef.sUpLoadDwell);
                 Snd(line, iDwell);
                 j++;
             }

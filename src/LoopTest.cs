@@ -78,6 +78,7 @@ namespace CybeZo
             }
             catch
             {
+                t.Close();
                 ConnOpen = false;
                return (false);
             }
@@ -161,15 +162,20 @@ namespace CybeZo
                 // A 2 second read timeout makes a silent instrument end in an exception, which
                 // becomes "".
                 s.ReadTimeout = 2000;
-                // One Read returns whatever has arrived, so a reply split across packets is seen
-                // only in part.
                 int i = s.Read(RcvBytes, 0, 40000);
                 RcvStr = System.Text.Encoding.ASCII.GetString(RcvBytes, 0, i);
+                // A reply split across packets is read on until its '>' prompt; a timeout then
+                // returns the part that arrived.
+                while (i > 0 && !RcvStr.Contains(">"))
+                {
+                    i = s.Read(RcvBytes, 0, 40000);
+                    RcvStr += System.Text.Encoding.ASCII.GetString(RcvBytes, 0, i);
+                }
                 Console.WriteLine("Rcvd 0 " + RcvStr);
             }
             catch
             {
-                return ("");
+                return (RcvStr);
             }
 
             return (RcvStr);
@@ -183,11 +189,15 @@ namespace CybeZo
 
         private void btnStart_Click(object sender, EventArgs e)
         {
+            // The loop runs on a worker thread so the window keeps responding; a click while it
+            // runs, and Stop has not ended it, starts no second one.
+            if (workThread != null && workThread.IsAlive && !bExit)
+            {
+                return;
+            }
             bExit = false;
             nLoopCnt = 0;
 
-            // The loop runs on a worker thread so the window keeps responding; every click starts
-            // a new thread.
             workThread = new Thread(new ThreadStart(Manager));
             workThread.Start();
 
@@ -221,9 +231,9 @@ namespace CybeZo
             // reason in the error box.
             do
             {
-                // Reads txtCommand from the worker thread on every pass; the 100 ms delay gives
-                // the instrument time to answer before the read.
-                Snd(txtCommand.Text, 100);
+                // Reads txtCommand on the UI thread on every pass; the 100 ms delay gives the
+                // instrument time to answer before the read.
+                Snd((string)this.Invoke(new Func<string>(delegate () { return txtCommand.Text; })), 100);
                 sReturn = Rcv();
 
                 if (sReturn == "")

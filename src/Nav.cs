@@ -93,7 +93,8 @@ namespace CybeZo
 
 			// Start, SetUp, Save Data and End have no Click handler wired, so their tooltips only
 			// tell the user those steps are fixed.
-			toolTip = new System.Windows.Forms.ToolTip();
+			components = new System.ComponentModel.Container();
+			toolTip = new System.Windows.Forms.ToolTip(components);
 			toolTip.SetToolTip(this.labStart, "Cannot disable Start");
 			toolTip.SetToolTip(this.labSetUp, "Cannot disable SetUp");
 			toolTip.SetToolTip(this.labAsReceived, "Click to toggle activation of As Received");
@@ -503,8 +504,6 @@ namespace CybeZo
 
 		/// <summary>
 		/// Restores the text colour of every step and marks all three optional stages to run.
-		/// labCalTemp is not in this list, so it keeps whatever colour DisableItem or EnableItem
-		/// last gave it.
 		/// </summary>
 		public void EnableAll()
 		{
@@ -524,6 +523,7 @@ namespace CybeZo
 			labArControlPressureOff.ForeColor = Color.FromName(sEnable);
 			labAsReceivedReport.ForeColor = Color.FromName(sEnable);
 			labCal.ForeColor = Color.FromName(sEnable);
+			labCalTemp.ForeColor = Color.FromName(sEnable);
 			labCalControlPressureOn.ForeColor = Color.FromName(sEnable);
 			labCalRangeNeg.ForeColor = Color.FromName(sEnable);
 			labCalRangeNegCurrent.ForeColor = Color.FromName(sEnable);
@@ -738,8 +738,7 @@ namespace CybeZo
 		{
 			if( disposing )
 			{
-				// components is never assigned in this form, so this branch only runs if a
-				// designer-created component container is added later.
+				// components holds the tooltip.
 				if (components != null) 
 				{
 					components.Dispose();

@@ -71,9 +71,7 @@ namespace CybeZo
 					try
 					{
 						t = new TcpClient();
-						// Convert.ToInt16 throws above 32767, so a port such as 50000 falls into
-						// the catch below and the oven counts as not open.
-						t.Connect( ovenDef.sNetIp, Convert.ToInt16( ovenDef.sNetPort ) );
+						t.Connect( ovenDef.sNetIp, Convert.ToInt32( ovenDef.sNetPort ) );
 						s = t.GetStream();
 						ConnOpen = true;
 					}
@@ -144,6 +142,7 @@ namespace CybeZo
 						else
 						{
 							fileSupport.ErrorLog( "OVEN", "Device interface not supported for oven commands" );
+							calibrator.Close();
 							return false;
 						}
 					}
@@ -168,6 +167,9 @@ namespace CybeZo
 			fileSupport.Log( "OVEN", "Closed" );
 			if ( ovenDef.sType != "Manual" )
 			{
+				// Open switched the oven on through the calibrator once either link was open, so
+				// the calibrator "off" command below goes to a network or a serial oven alike.
+				bool bWasOpen = ConnOpen || bPortOpen;
 				if ( ovenDef.sComm == "Network" )
 				{
 					if ( ConnOpen )
@@ -190,45 +192,44 @@ namespace CybeZo
 				}
 				else
 				{
-					// The calibrator "off" command below is sent only when the serial port was
-					// open, so a network oven never receives it.
 					if ( bPortOpen )
 					{
 						fileSupport.Log( "OVEN", "Closing serial port" );
 						sp.Close();
 						bPortOpen = false;
-						if ( ovenDef.sCalFileName != "" )
-						{
-							CalDef calDef = new CalDef();
-							fileSupport.Log( "OVEN", "Cal Def  " + ovenDef.sCalFileName );
+					}
+				}
+				if ( bWasOpen && ovenDef.sCalFileName != "" )
+				{
+					CalDef calDef = new CalDef();
+					fileSupport.Log( "OVEN", "Cal Def  " + ovenDef.sCalFileName );
 
-							SetUpCal setupCal = new SetUpCal();
-							if ( !setupCal.ReadFile( ovenDef.sCalFileName, calDef, ref sError ) )
-							{
-								return;
-							}
-							Calibrator calibrator = new Calibrator( fileSupport, prog, ovenDef.sCalFileName, testDef, dev, unit, true );
-							if ( !calibrator.IsMan() )
-							{
-								fileSupport.Log( "OVEN", "Cal sComm  " + calDef.sComm );
-								if ( calDef.sComm == "Serial" )
-								{
-									calibrator.Snd( ovenDef.sOvenOff, 200, true );
-									calibrator.Rcv();
-								}
-								else
-								{
-									fileSupport.ErrorLog( "OVEN", "Device interface not supported for oven commands" );
-									return;
-								}
-							}
-							else
-							{
-								fileSupport.Log( "OVEN", "Oven Cal is manual" );
-							}
+					SetUpCal setupCal = new SetUpCal();
+					if ( !setupCal.ReadFile( ovenDef.sCalFileName, calDef, ref sError ) )
+					{
+						return;
+					}
+					Calibrator calibrator = new Calibrator( fileSupport, prog, ovenDef.sCalFileName, testDef, dev, unit, true );
+					if ( !calibrator.IsMan() )
+					{
+						fileSupport.Log( "OVEN", "Cal sComm  " + calDef.sComm );
+						if ( calDef.sComm == "Serial" )
+						{
+							calibrator.Snd( ovenDef.sOvenOff, 200, true );
+							calibrator.Rcv();
+						}
+						else
+						{
+							fileSupport.ErrorLog( "OVEN", "Device interface not supported for oven commands" );
 							calibrator.Close();
+							return;
 						}
 					}
+					else
+					{
+						fileSupport.Log( "OVEN", "Oven Cal is manual" );
+					}
+					calibrator.Close();
 				}
 			}
 		}
@@ -368,7 +369,7 @@ namespace CybeZo
 					}
 					catch ( Exception error )
 					{
-						Console.WriteLine( "OVEN", "ERROR sending " + SndStr + " Ex " + error.ToString() );
+						Console.WriteLine( "OVEN ERROR sending " + SndStr + " Ex " + error.ToString() );
 						fileSupport.Log( "OVEN", "ERROR sending " + SndStr + " Ex " + error.ToString() );
 						return false;
 					}
@@ -383,6 +384,7 @@ namespace CybeZo
 						sp.DtrEnable = true;
 						sp.RtsEnable = true;
 						fileSupport.Log( "OVEN", "Sending to serial port " + SndStr );
+						sp.NewLine = ovenDef.sEol;
 						sp.WriteLine( SndStr );
 					}
 					catch ( Exception error )
@@ -451,8 +453,8 @@ namespace CybeZo
 				{
 					try
 					{
-						// This overwrites the NewLine set at open, so later serial writes end in
-						// "\r" rather than the file's line ending.
+						// Replies are read up to "\r"; Snd sets the file's line ending back before
+						// each write.
 						sp.NewLine = "\r";
 
 						sp.ReadTimeout = 2000;
@@ -524,7 +526,7 @@ namespace CybeZo
 			}
 			catch ( Exception error )
 			{
-				Console.WriteLine( "OVEN", "ERROR sending to ModBus Ex " + error.ToString() );
+				Console.WriteLine( "OVEN ERROR sending to ModBus Ex " + error.ToString() );
 				fileSupport.Log( "OVEN", "ERROR sending to ModBus Ex " + error.ToString() );
 				return;
 			}
@@ -596,7 +598,7 @@ namespace CybeZo
 			}
 			catch ( Exception error )
 			{
-				Console.WriteLine( "OVEN", "ERROR sending to ModBus Ex " + error.ToString() );
+				Console.WriteLine( "OVEN ERROR sending to ModBus Ex " + error.ToString() );
 				fileSupport.Log( "OVEN", "ERROR sending to ModBus Ex " + error.ToString() );
 				return 0.0F;
 			}
@@ -682,7 +684,7 @@ namespace CybeZo
 			}
 			catch ( Exception error )
 			{
-				Console.WriteLine( "OVEN", "ERROR sending to ModBus Ex " + error.ToString() );
+				Console.WriteLine( "OVEN ERROR sending to ModBus Ex " + error.ToString() );
 				fileSupport.Log( "OVEN", "ERROR sending to ModBus Ex " + error.ToString() );
 				return;
 			}

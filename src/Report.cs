@@ -239,7 +239,7 @@ namespace CybeZo
             StreamReader rd;
             String line;
             string[] parsedLine = new string[10];
-            Int16 nGrPts = 0;
+            Int64 nGrPts = 0;
             GroupReport gr = new GroupReport();
             // The header fields of gr are overwritten by each file, so they hold the values from
             // the last file in the list.
@@ -509,7 +509,7 @@ namespace CybeZo
             wr.WriteLine("");
             wr.WriteLine(",,Max,Source,Device,,Percent");
             wr.WriteLine("Module,Chan,Pressure,Pressure,Pressure,Delta,Error");
-            for (Int16 i = 0; i < gr.nNumPts; i++)
+            for (Int64 i = 0; i < gr.nNumPts; i++)
             {
                 if (gr.bPass[gr.nNdx[i]])
                 {

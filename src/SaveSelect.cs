@@ -8,8 +8,9 @@ namespace CybeZo
   {
 
     /// <summary>
-    /// One flag per checkbox slot: index 0 for chkDev1 up to index 7 for chkDev8. The flags stay
-    /// false until Done is clicked, so closing the window another way leaves them all false.
+    /// One flag per checkbox slot: index 0 for chkDev1 up to index 7 for chkDev8. SetConfig clears
+    /// them and they stay false until Done is clicked, so closing the window another way leaves
+    /// them all false.
     /// </summary>
     public bool[] bSaveDev = new bool[8];
     
@@ -25,6 +26,7 @@ namespace CybeZo
     /// </summary>
     public void SetConfig(TestDef testDef)
     {
+      bSaveDev = new bool[8];
 
       chkDev1.Checked = false;
       chkDev1.Visible = false;

@@ -282,8 +282,12 @@ namespace CybeZo
                 }
             }
             // These three blocks run after the selection loop, so they override the Enabled states
-            // that lstComm_SelectedIndexChanged set while probing. The text fields for an
-            // interface are filled only when that interface is the stored one.
+            // that lstComm_SelectedIndexChanged set while probing. Every interface's text fields
+            // are filled, so none keeps the text of an earlier definition.
+            txtCommPort.Text = calDef.sComPort;
+            txtDeviceIp.Text = calDef.sDeviceIp;
+            txtNetIp.Text = calDef.sNetIp;
+            txtNetPort.Text = calDef.sNetPort;
             if (calDef.sComm == "Serial")
             {
                 txtDeviceIp.Enabled = false;
@@ -291,8 +295,6 @@ namespace CybeZo
 
                 txtNetIp.Enabled = false;
                 txtNetPort.Enabled = false;
-
-                txtCommPort.Text = calDef.sComPort;
             }
             if (calDef.sComm == "Device")
             {
@@ -301,8 +303,6 @@ namespace CybeZo
 
                 txtNetIp.Enabled = false;
                 txtNetPort.Enabled = false;
-
-                txtDeviceIp.Text = calDef.sDeviceIp;
             }
             if (calDef.sComm == "Network")
             {
@@ -311,9 +311,6 @@ namespace CybeZo
 
                 txtNetIp.Enabled = true;
                 txtNetPort.Enabled = true;
-
-                txtNetIp.Text = calDef.sNetIp;
-                txtNetPort.Text = calDef.sNetPort;
             }
 
             txtDwellTime.Text = calDef.sDwellTime;
@@ -518,7 +515,11 @@ namespace CybeZo
                 DialogResult result = MessageBox.Show("File has been changed, do you want to save it?", "Yes or No?",
                                                       MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (result == DialogResult.Yes)
+                {
                     Save();
+                    // A cancelled save dialog keeps the window and its changes open
+                    if (bPromptForSave) return;
+                }
             }
             Close();
         }
@@ -535,8 +536,8 @@ namespace CybeZo
             SaveFileDialog saveFileDialog1 = new SaveFileDialog();
             saveFileDialog1.Filter = "Calibrator Definition Files (*.cd)|*.cd";
 
-            // If the dialog is cancelled, nothing is written and bPromptForSave stays set, but
-            // FileName is still returned and becomes the window title.
+            // If the dialog is cancelled, nothing is written, bPromptForSave stays set and the
+            // empty FileName is returned.
             if (saveFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 Console.WriteLine("Selected file name is " + saveFileDialog1.FileName);
@@ -626,7 +627,8 @@ namespace CybeZo
             string[] sEmpty = DefinitionValidate();
             if (sEmpty != null) { EmptyFieldsDialog(sEmpty); return; }
 
-            this.Text = Save();
+            string sFileName = Save();
+            if (sFileName != "") this.Text = sFileName;
         }
 
         /// <summary>

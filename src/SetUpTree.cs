@@ -59,14 +59,15 @@ namespace CybeZo
             }
 
             // Full paths already placed in the tree, one list per file kind. A name is added only
-            // the first time it is seen.
+            // the first time it is seen. Each list holds as many names as the test can name: 8
+            // devices × 8 modules, 64 ports a module and two calibration files a port.
             string[] sUsedModFileNames = new string[100];
             int nNumUsedMods = 0;
 
-            string[] sUsedPortFileNames = new string[100];
+            string[] sUsedPortFileNames = new string[8 * 8 * 64];
             int nNumUsedPorts = 0;
 
-            string[] sUsedCalFileNames = new string[100];
+            string[] sUsedCalFileNames = new string[8 * 8 * 64 * 2];
             int nNumUsedCals = 0;
 
             string[] sUsedDoDefFileNames = new string[10];

@@ -954,7 +954,7 @@ namespace CybeZo
                                             	catch {fFsp[nChan] = 0.0F;fTol[nChan] = 0.0F; }
 			                  fileSupport.Log("SGEN","Fsp4 "+sType +" chan is "+nChan.ToString()+" "+i.ToString()+" "+j.ToString()+" "+k.ToString()+" "+fFsp[nChan].ToString()+" "+fTol[nChan].ToString());
                         nChan = nChan + 1;
-                        if (nChan > nMaxChan)
+                        if (nChan >= nMaxChan)
                         {
                           return false;
                         }
@@ -977,7 +977,7 @@ namespace CybeZo
                                             	catch {fFsp[nChan] = 0.0F;fTol[nChan] = 0.0F; }
 			                  fileSupport.Log("SGEN","Fsp3 "+sType +" chan is "+nChan.ToString()+" "+i.ToString()+" "+j.ToString()+" "+k.ToString()+" "+fFsp[nChan].ToString()+" "+fTol[nChan].ToString());
                           nChan = nChan + 1;
-                          if (nChan > nMaxChan)
+                          if (nChan >= nMaxChan)
                           {
                             return false;
                           }
@@ -1008,7 +1008,7 @@ namespace CybeZo
                                             	catch {fFsp[nChan] = 0.0F;fTol[nChan] = 0.0F; }
 			                  fileSupport.Log("SGEN","Fsp2 "+sType +" chan is "+nChan.ToString()+" "+i.ToString()+" "+j.ToString()+" "+k.ToString()+" "+fFsp[nChan].ToString()+" "+fTol[nChan].ToString());
                         nChan = nChan + 1;
-                        if (nChan > nMaxChan)
+                        if (nChan >= nMaxChan)
                         {
                           return false;
                         }
@@ -1031,7 +1031,7 @@ namespace CybeZo
                                             	catch {fFsp[nChan] = 0.0F;fTol[nChan] = 0.0F; }
 			                  fileSupport.Log("SGEN","Fsp1 "+sType +" chan is "+nChan.ToString()+" "+i.ToString()+" "+j.ToString()+" "+k.ToString()+" "+fFsp[nChan].ToString()+" "+fTol[nChan].ToString());
                           nChan = nChan + 1;
-                          if (nChan > nMaxChan)
+                          if (nChan >= nMaxChan)
                           {
                             return false;
                           }

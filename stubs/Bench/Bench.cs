@@ -481,7 +481,7 @@ namespace CybeZo.Stubs
             foreach (TcpListener l in lstListeners) l.Stop();
         }
 
-        private static void Listen(string sAddress, int nPort, Func<string, string> answer, bool bOven)
+        public static void Listen(string sAddress, int nPort, Func<string, string> answer, bool bOven)
         {
             TcpListener listener = new TcpListener(IPAddress.Parse(sAddress), nPort);
             listener.Start();

@@ -15,9 +15,15 @@ namespace CybeZo.Tests
     /// </summary>
     public class RunTests
     {
+        // The calibrator at 127.0.0.1:5001: the bench's calibrator, but a test may answer some
+        // commands itself (null: no reply).
+        private static Func<string, string> calAnswer;
+
         public RunTests()
         {
             Stand.BenchUp();
+            if (calAnswer == null) Bench.Listen("127.0.0.1", 5001, s => calAnswer(s), false);
+            calAnswer = Bench.Calibrator;
         }
 
         private static string Log(string sDir, string sName)
@@ -63,6 +69,90 @@ namespace CybeZo.Tests
             calibrator.Close();
             dev[0].Close();
             Assert.DoesNotContain("timeout", Log(sDir, "PressCalGen.log"));
+        }
+
+        /// <summary>
+        /// An absolute SPC4000 measures the offset of a differential port, leaving out a read that
+        /// timed out; a stability poll that times out counts as not stable.
+        /// </summary>
+        [Fact]
+        public void CalibratorLeavesOutTheReadsThatTimeOut()
+        {
+            string sDir = Stand.Copy("FieldRad"), sErrorMsg = "";
+            FileSupport fileSupport = new FileSupport();
+            fileSupport.SetBaseDir(sDir);
+            TestDef testDef = new TestDef();
+            new SetUpTest().ReadFile(Path.Combine(sDir, "FieldRad.td"), testDef, ref sErrorMsg);
+            string sCal = Path.Combine(sDir, "Peer.cd");
+            File.WriteAllLines(sCal, new[] { "Peer.cd", "", "Automatic Absolute (SPC4000)", "3", "30", "Network", "", "", "1", "0.05", "False", "30", "127.0.0.1", "5001" });
+            int nRp = 0;
+            calAnswer = s => s == "3RP" && nRp++ == 0 ? null : Bench.Calibrator(s);
+            Calibrator calibrator = new Calibrator(fileSupport, new ActionProgress(), sCal, testDef, new Device[8], new Unit(), true);
+            CalPressPoint cpp = OnePoint("5", 2);
+            calibrator.SetPress(cpp, 0);
+            calibrator.Close();
+            Assert.Equal(Bench.fAtm, cpp.point[0].fOffset, 3);
+            Assert.Equal(5, Bench.fDiffPress, 3);
+
+            File.WriteAllLines(sCal, new[] { "Peer.cd", "", "Automatic Gauge (SPC4000)", "1", "15", "Network", "", "", "0", "0.05", "False", "15", "127.0.0.1", "5001" });
+            int nStable = 0;
+            calAnswer = s => s == "STABLE?" && nStable++ == 0 ? null : Bench.Calibrator(s);
+            calibrator = new Calibrator(fileSupport, new ActionProgress(), sCal, testDef, new Device[8], new Unit(), true);
+            calibrator.SetPress(OnePoint("5", 2), 0);
+            calibrator.Close();
+            Assert.InRange(nStable, 5, 20);
+        }
+
+        /// <summary>
+        /// A device that closes its connection ends a read of more lines than it sent.
+        /// </summary>
+        [Fact]
+        public void DeviceReadEndsWhenTheDeviceCloses()
+        {
+            Bench.Listen("127.0.0.8", 23, s => s == "BYE" ? throw new IOException() : "ONE\r\nTWO", false);
+            FileSupport fileSupport = new FileSupport();
+            fileSupport.SetBaseDir(Stand.Copy("data"));
+            Device dev = new Device(fileSupport, new ActionProgress());
+            Assert.True(dev.Open("DSA", "127.0.0.8"));
+            dev.Snd("HELLO\rBYE", 0);
+            string[] sLines = null;
+            Thread reader = new Thread(delegate () { sLines = dev.Rcv(10); }) { IsBackground = true };
+            reader.Start();
+            Assert.True(reader.Join(10000));
+            Assert.Equal(new[] { "ONE", "TWO", null }, sLines.Take(3));
+            dev.Close();
+        }
+
+        /// <summary>
+        /// An Ethernet CPM starts the calibration sequence; the blank dwell of the second sequence,
+        /// which is not used, is not read.
+        /// </summary>
+        [Fact]
+        public void ControlStartsTheSequenceOnTheCpm()
+        {
+            string sDir = Stand.Copy("data");
+            FileSupport fileSupport = new FileSupport();
+            fileSupport.SetBaseDir(sDir);
+            DoDef doDef = new DoDef();
+            new SetUpDout().ReadFile(Path.Combine(sDir, "Dout.dod"), doDef);
+            doDef.sCalSeq1 = "2";
+            doDef.sCalDwell1 = "0";
+            Assert.True(new Command(fileSupport, new ActionProgress()).Control(true, doDef, new TestDef(), new Device[8], new Unit(), sDir));
+            Assert.Equal("START 2", Stand.Scanner("127.0.0.4").lstRcv.Last());
+        }
+
+        [Fact]
+        public void GroupReportTakesMoreRowsThanAnInt16Counts()
+        {
+            string sFile = Path.Combine(Stand.Copy("data"), "Ar1.dat");
+            File.WriteAllLines(sFile, new[] { "File Ar1.dat", "Type DSA", "Date 12/14/2026", "Time 10:00", "Name Ar1", "Range 15", "Points 1", "P 5" }
+                .Concat(Enumerable.Repeat("1001 1 5.001 15 0.1", 33000)));
+            List<string> lstFiles = new List<string> { sFile };
+            Report report = new Report();
+            GroupReport gr = report.MakeGroupReport(lstFiles);
+            Assert.Equal(33000, gr.nNumPts);
+            report.MakeGroupCsvFile(lstFiles, gr);
+            Assert.Equal(33000, File.ReadAllLines(Directory.GetFiles(Path.GetDirectoryName(sFile), "Ar*.CSV").Single()).Count(s => s.StartsWith("1001,1,")));
         }
 
         /// <summary>

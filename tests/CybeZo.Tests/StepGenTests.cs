@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using CybeZo.Stubs;
 using Xunit;
 
 namespace CybeZo.Tests
@@ -99,6 +100,34 @@ namespace CybeZo.Tests
             Assert.Equal(new[] { "INSERT 10 0 -10.00000 -9000 M", "INSERT 10 1 2.50000 3500 M", "INSERT 40 0 10.00000 11000 M" },
                 sLines.Where(s => s == "INSERT 10 0 -10.00000 -9000 M" || s == "INSERT 10 1 2.50000 3500 M" || s == "INSERT 40 0 10.00000 11000 M"));
             Assert.Equal(2 * 5, sLines.Count(s => s.StartsWith("INSERT")));
+
+            // With channel 0's reading in place of channel 1's, channel 1's fit fails and it gets
+            // the 1 and 0 defaults, not channel 0's terms.
+            foreach (Channel channel in stepGen.control.tempPoint.SelectMany(t => t.cppp[0].point[0].channel).Where(c => c.DeviceNum == 1)) channel.PortNum = 0;
+            device.MakeMnB(1, stepGen, testDef, prog, sDir, bDsaTdBlank);
+            device.WriteDsaListAndInsert(1, testDef, stepGen, new BaseDirs { sBaseDataPath = sDir, sBaseDefPath = sDir }, bDsaTdBlank);
+            sLines = File.ReadAllLines(Path.Combine(sDir, "DSA3217_1002.dat"));
+            Assert.Equal(new float[] { 100, 1, 0 }, new[] { value("TEMPM0"), value("TEMPM1"), value("TEMPB1") });
+        }
+
+        /// <summary>
+        /// The upload sends the table file's INSERT and TEMP lines, skips a line of one word, and
+        /// fills the table.
+        /// </summary>
+        [Fact]
+        public void DsaUploadSkipsALineOfOneWord()
+        {
+            Stand.BenchUp();
+            File.WriteAllLines(Path.Combine(sDir, "DSA3217_1002.dat"), new[] { "SET TEMPM0 100", "INSERT 10 0 -10.00000 -9000 M", "CALCTEMP", "INSERT 40 0 10.00000 11000 M" });
+            testDef.sUpLoadDwell = "0";
+            testDef.bSecOrderForDsa = false;
+            Device device = new Device(fileSupport, prog);
+            Assert.True(device.Open(testDef.sDevType, testDef.sIpAdd[1]));
+            Scanner dsa = Stand.Scanner("127.0.0.3");
+            int nFrom = dsa.lstRcv.Count;
+            Assert.True(device.UploadDsaMBandInsert(1, testDef, prog, new BaseDirs { sBaseDataPath = sDir, sBaseDefPath = sDir }));
+            device.Close();
+            Assert.Equal(new[] { "SET TEMPM0 100", "INSERT 10 0 -10.00000 -9000 M", "INSERT 40 0 10.00000 11000 M", "FILL" }, dsa.lstRcv.Skip(nFrom).Where(s => !s.StartsWith("DELETE")));
         }
     }
 }

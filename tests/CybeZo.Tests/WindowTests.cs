@@ -34,6 +34,27 @@ namespace CybeZo.Tests
                 main.OpenTest(Path.Combine(sDir, "FieldRad.td"));
                 Assert.Equal("MODULE: ERROR reading file " + sDir + "\\RadB.md", tree.Nodes[0].LastNode.Text);
 
+                // 128 port files, each with two calibration files of its own, list more than 100
+                // of each.
+                string[] sPort = File.ReadAllLines(Path.Combine(sDir, "Diff15.pd"));
+                for (int p = 0; p < 128; p++)
+                {
+                    sPort[5] = "N" + p + ".cd";
+                    sPort[6] = "Q" + p + ".cd";
+                    File.WriteAllLines(Path.Combine(sDir, "P" + p + ".pd"), sPort);
+                    File.Copy(Path.Combine(sDir, "CalNet15.cd"), Path.Combine(sDir, sPort[5]));
+                    File.Copy(Path.Combine(sDir, "CalNet15.cd"), Path.Combine(sDir, sPort[6]));
+                }
+                foreach (string sMod in new[] { "RadA.md", "RadB.md" })
+                {
+                    int nFirst = sMod == "RadA.md" ? 0 : 64;
+                    File.WriteAllLines(Path.Combine(sDir, sMod), new[] { sMod, "", "ZOC33", "64" }.Concat(Enumerable.Range(nFirst, 64).Select(p => "P" + p + ".pd")));
+                }
+                main.OpenTest(Path.Combine(sDir, "FieldRad.td"));
+                TreeNode[] ports = tree.Nodes[0].Nodes.Cast<TreeNode>().Where(n => n.Text.StartsWith("MODULE")).SelectMany(n => n.Nodes.Cast<TreeNode>()).ToArray();
+                Assert.Equal(128, ports.Length);
+                Assert.Equal(256, ports.Sum(n => n.Nodes.Count));
+
                 main.OpenTest(Path.Combine(sDir, "None.td"));
                 Assert.Equal("TEST: Test file " + Path.Combine(sDir, "None.td") + " not found", tree.Nodes.Cast<TreeNode>().Single().Text);
                 main.Close();
@@ -90,6 +111,22 @@ namespace CybeZo.Tests
                 Stand.Find<TextBox>(setUpCal, "txtMmp").Text = "15";
                 Stand.Find<TextBox>(setUpCal, "txtDwellTime").Text = "1";
                 Stand.Find<TextBox>(setUpCal, "txtStability").Text = "0.05";
+
+                // Yes to the save question, then Cancel in the save dialog: the window stays open.
+                sAsked = "";
+                setUpCal.BeginInvoke(new MethodInvoker(btnClose.PerformClick));
+                Stand.Pump(() => sAsked.Contains("Save"), 10, delegate
+                {
+                    foreach (Form f in Stand.Open<Form>().Where(f => f != setUpCal))
+                    {
+                        sAsked += f.Text + ";";
+                        Button btnAnswer = f.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Yes" || b.Text.Replace("&", "") == "Cancel");
+                        if (btnAnswer != null) btnAnswer.PerformClick(); else f.Close();
+                    }
+                });
+                Stand.Pump(() => Stand.Open<Form>().Length == 1, 10);
+                Assert.True(setUpCal.Visible);
+
                 sAsked = "";
                 setUpCal.BeginInvoke(new MethodInvoker(btnClose.PerformClick));
                 Stand.Pump(() => !setUpCal.Visible, 10, answer);
