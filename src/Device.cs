@@ -657,7 +657,7 @@ namespace CybeZo
                                         // The reading is truncated to a whole number of counts
                                         // before it is stored as a float.
                                         lTemp[k1, t] = (long)stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].fTemp;
-                                        fTemp[k1, t] = (float)lTemp[k1,t];
+                                        fTemp[k1, t] = lTemp[k1,t];
                                         ftenTemp[k1, t] = stepGen.control.tempPoint[t].fTargetTemp;
                                         fileSupport.Log("DEV", "MnB Found match for  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Table chan=" + int3.ToString() +
                                             " Table dev num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].ModuleNum.ToString()  + 
@@ -797,7 +797,7 @@ namespace CybeZo
                                                         " Table chan=" + int3.ToString() + " Table dev num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].ModuleNum.ToString() + " Table port num=" +
                                                         stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].PortNum.ToString());
                                                     lTemp[k1, t] = (long)stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].fTemp;
-                                                    fTemp[k1, t] = (float)lTemp[k1, t];
+                                                    fTemp[k1, t] = lTemp[k1, t];
                                                     // Unlike MakeMnB, this uses the measured actual
                                                     // temperature rather than the target.
                                                     ftenTemp[k1, t] = stepGen.control.tempPoint[t].fActualTemp;
@@ -940,7 +940,7 @@ namespace CybeZo
                                     // Negative-range pressures are always written as negative
                                     // magnitudes, whatever sign ActPress carries. Positive ranges
                                     // keep their sign.
-                                    float fPressNew = (float)(-Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[j8].cppn[j9].point[k2].ActPress)));
+                                    float fPressNew = -Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[j8].cppn[j9].point[k2].ActPress));
                                     int iPortNew = (stepGen.control.tempPoint[j8].cppn[j9].point[k2].channel[int3].PortNum);
                                     // The target temperature is truncated to a whole number for
                                     // the INSERT temperature field. For example, 25.7 becomes 25.
@@ -964,7 +964,7 @@ namespace CybeZo
                                 if (stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[int3].DeviceNum == devNum && stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[int3].ModuleNum == 0)  // if this device and module
                                 {
                                     int CountsNew = (int)(stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[int3].fData);
-                                    float fPressNew = (float)(Convert.ToSingle(stepGen.control.tempPoint[j8].cppp[j9].point[k2].ActPress));
+                                    float fPressNew = Convert.ToSingle(stepGen.control.tempPoint[j8].cppp[j9].point[k2].ActPress);
                                     int iPortNew = (stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[int3].PortNum);
                                     int iTempNew = (int)(stepGen.control.tempPoint[j8].fTargetTemp);
                                     sMsg = @"INSERT " + iTempNew.ToString() + " " + iPortNew.ToString() + " " + fPressNew.ToString("N5") + " " + CountsNew.ToString() + " M";
@@ -1231,7 +1231,7 @@ namespace CybeZo
                                         k1 == stepGen.control.tempPoint[0].cppn[k2].point[k3].channel[k4].ModuleNum)
                                     {
                                         int CountsNew = (int)(stepGen.control.tempPoint[0].cppn[k2].point[k3].channel[k4].fData);
-                                        float fPressNew = (float)(-Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[0].cppn[k2].point[k3].ActPress)));
+                                        float fPressNew = -Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[0].cppn[k2].point[k3].ActPress));
                                         // ENCL lines carry the per-channel temperature with 2
                                         // decimals. The DSA branch below writes the temperature
                                         // truncated to an int.
@@ -1257,7 +1257,7 @@ namespace CybeZo
                                         int CountsNew = (int)(stepGen.control.tempPoint[0].cppp[k2].point[k3].channel[k4].fData);
                                         // Positive-range pressures are forced to absolute value on
                                         // ENCL, while the DSA positive branch keeps the sign.
-                                        float fPressNew = (float)(Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[0].cppp[k2].point[k3].ActPress)));
+                                        float fPressNew = Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[0].cppp[k2].point[k3].ActPress));
                                         msg = @"INSERT " + stepGen.control.tempPoint[0].cppp[k2].point[k3].channel[k4].fTemp.ToString("N2") + " " + sModNum + "-" +
                                             (stepGen.control.tempPoint[0].cppp[k2].point[k3].channel[k4].PortNum + 1).ToString() + " " +
                                             fPressNew.ToString("N5") + " " + CountsNew.ToString() + " M";
@@ -1301,7 +1301,7 @@ namespace CybeZo
                                     stepGen.control.tempPoint[0].cppn[k2].point[k3].channel[k4].ModuleNum == 0)
                                 {
                                     int CountsNew = (int)(stepGen.control.tempPoint[0].cppn[k2].point[k3].channel[k4].fData);
-                                    float fPressNew = (float)(-Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[0].cppn[k2].point[k3].ActPress)));
+                                    float fPressNew = -Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[0].cppn[k2].point[k3].ActPress));
                                     int iPortNew = (stepGen.control.tempPoint[0].cppn[k2].point[k3].channel[k4].PortNum);
 
                                     // fGain/fOffset are only logged. Their indexes rely on PortNum
@@ -1328,7 +1328,7 @@ namespace CybeZo
                                     stepGen.control.tempPoint[0].cppp[k2].point[k3].channel[k4].ModuleNum == 0)
                                 {
                                     int CountsNew = (int)(stepGen.control.tempPoint[0].cppp[k2].point[k3].channel[k4].fData);
-                                    float fPressNew = (float)(Convert.ToSingle(stepGen.control.tempPoint[0].cppp[k2].point[k3].ActPress));
+                                    float fPressNew = Convert.ToSingle(stepGen.control.tempPoint[0].cppp[k2].point[k3].ActPress);
                                     int iPortNew = (stepGen.control.tempPoint[0].cppp[k2].point[k3].channel[k4].PortNum);
 
                                     fileSupport.Log("DEV", "Port " + iPortNew.ToString() + " Gain " + fGain[iPortNew].ToString() + " Offset " + fOffset[iPortNew].ToString());
@@ -1426,7 +1426,7 @@ namespace CybeZo
                                         k2 == stepGen.control.tempPoint[t].cppn[k3].point[k4].channel[k5].ModuleNum)
                                     {
                                         int CountsNew = (int)(stepGen.control.tempPoint[t].cppn[k3].point[k4].channel[k5].fData);
-                                        float fPressNew = (float)(Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[t].cppn[k3].point[k4].ActPress)));
+                                        float fPressNew = Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[t].cppn[k3].point[k4].ActPress));
                                         fPressNew = -fPressNew;
                                         msg = @"INSERT " + stepGen.control.tempPoint[t].cppn[k3].point[k4].channel[k5].fTemp.ToString("N2") + " " + sModNum + "-" +
                                             (stepGen.control.tempPoint[t].cppn[k3].point[k4].channel[k5].PortNum + 1).ToString() + " " +
@@ -1448,7 +1448,7 @@ namespace CybeZo
                                         k2 == stepGen.control.tempPoint[t].cppp[k3].point[k4].channel[k5].ModuleNum)
                                     {
                                         int CountsNew = (int)(stepGen.control.tempPoint[t].cppp[k3].point[k4].channel[k5].fData);
-                                        float fPressNew = (float)(Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[t].cppp[k3].point[k4].ActPress)));
+                                        float fPressNew = Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[t].cppp[k3].point[k4].ActPress));
                                         msg = @"INSERT " + stepGen.control.tempPoint[t].cppp[k3].point[k4].channel[k5].fTemp.ToString("N2") + " " + sModNum + "-" +
                                             (stepGen.control.tempPoint[t].cppp[k3].point[k4].channel[k5].PortNum + 1).ToString() + " " +
                                             fPressNew.ToString("N5") + " " + CountsNew.ToString() + " M";
@@ -1512,7 +1512,7 @@ namespace CybeZo
                                             k2 == stepGen.control.tempPoint[k1].cppn[k3].point[k4].channel[k5].ModuleNum)
                                         {
                                             int CountsNew = (int)(stepGen.control.tempPoint[k1].cppn[k3].point[k4].channel[k5].fData);
-                                            float fPressNew = (float)(Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[k1].cppn[k3].point[k4].ActPress)));
+                                            float fPressNew = Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[k1].cppn[k3].point[k4].ActPress));
                                             fPressNew = -fPressNew;
                                             msg = @"INSERT " + stepGen.control.tempPoint[k1].cppn[k3].point[k4].channel[k5].fTemp.ToString("N2") + " " + sModNum + "-" +
                                                 (stepGen.control.tempPoint[k1].cppn[k3].point[k4].channel[k5].PortNum + 1).ToString() + " " +
@@ -1534,7 +1534,7 @@ namespace CybeZo
                                             k2 == stepGen.control.tempPoint[k1].cppp[k3].point[k4].channel[k5].ModuleNum)
                                         {
                                             int CountsNew = (int)(stepGen.control.tempPoint[k1].cppp[k3].point[k4].channel[k5].fData);
-                                            float fPressNew = (float)(Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[k1].cppp[k3].point[k4].ActPress)));
+                                            float fPressNew = Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[k1].cppp[k3].point[k4].ActPress));
                                             msg = @"INSERT " + stepGen.control.tempPoint[k1].cppp[k3].point[k4].channel[k5].fTemp.ToString("N2") + " " + sModNum + "-" +
                                                 (stepGen.control.tempPoint[k1].cppp[k3].point[k4].channel[k5].PortNum + 1).ToString() + " " +
                                                 fPressNew.ToString("N5") + " " + CountsNew.ToString() + " M";

@@ -79,7 +79,7 @@ namespace CybeZo
                 r = 0.0;
                 for (j = 0; j < ncoefs; j++)
                 {
-                    z = Math.Abs((double)ab[i, j]);
+                    z = Math.Abs(ab[i, j]);
                     if (z > r) r = z;
                 }
 
@@ -101,7 +101,7 @@ namespace CybeZo
                 r = 0.0;
                 for (j = i; j < ncoefs; j++)
                 {
-                    z = Math.Abs((double)ab[j, i]);
+                    z = Math.Abs(ab[j, i]);
                     if (r < z)
                     {
                         r = z;

@@ -489,7 +489,7 @@ namespace CybeZo
 
 			// The setpoint is sent in tenths of a degree: 25.5 becomes 255, sent as 0x00 0xFF.
 			// Beyond about ±3276.7 the cast wraps.
-			iTemp = (Int16)( fTemp * (float) 10.0 );
+			iTemp = (Int16)( fTemp * 10.0F );
 
 			fileSupport.Log( "OVEN", "Set temp via ModBus " + fTemp.ToString() + " " + iTemp.ToString( ) );
 
@@ -616,9 +616,9 @@ namespace CybeZo
 				}
 				Int16 a, b;
 				a = (Int16) (rByte[ 11 ] << 8);
-				b = (Int16) (rByte[ 12 ]);
+				b = rByte[ 12 ];
 				iTemp = (Int16) ( a | b);
-				fTemp = (float) iTemp;
+				fTemp = iTemp;
 				// The device reports tenths with a 100 degree offset: a raw 1255 reads as 125.5 -
 				// 100 = 25.5 degrees.
 				fTemp = fTemp / 10.0F - 100.0F;

@@ -34,11 +34,11 @@ namespace CybeZo
                 if (bAr)
                 {
                     // The file index is 1-based, so the first set becomes Ar1P.dat or Ar1N.dat.
-                    g = sDir + "\\Ar" + ((Int32)(d + 1)).ToString() + e + ".dat";
+                    g = sDir + "\\Ar" + (d + 1).ToString() + e + ".dat";
                 }
                 else
                 {
-                    g = sDir + "\\Val" + ((Int32)(d + 1)).ToString() + e + ".dat";
+                    g = sDir + "\\Val" + (d + 1).ToString() + e + ".dat";
                 }
                 try
                 {
