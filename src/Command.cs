@@ -23,7 +23,6 @@ namespace CybeZo
 		//through the console.
 		public bool Control(bool bOnOff, DoDef doDef, TestDef testDef, Device[] dev, Unit unit, string sBaseDir)
 		{
-			string[] Rets = new string[500];
 			bool bManCal = false;
 			string sMsg = "";
 
@@ -292,8 +291,6 @@ namespace CybeZo
 		//See if user wants to set the calz state of devices
 		public void SetDoutCalZ(DoDef doDef, TestDef testDef, Device[] dev)
 		{
-			string[] Rets = new string[100];
-
 			//Nothing fancy here, just send the command out
 			if(doDef.sUseDoutCalz == "True")
 			{
@@ -335,7 +332,6 @@ namespace CybeZo
 		//Rcv from ethernet cpm
 		public string[] Rcv()
 		{
-			string sData = String.Empty;
 			string[] rData = new string[10000];
 			string[] nRet = new string[10000];
 
@@ -375,7 +371,6 @@ namespace CybeZo
 		//Rcv from ethernet cpm with specefied number of lines, must not exceed 600 lines
 		public string[] Rcv(int nLines)
 		{
-			string sData = String.Empty;
 			string[] rData = new string[600];
 			string[] nRet = new string[600];
 			int nRetNdx = 0;

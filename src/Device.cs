@@ -179,7 +179,6 @@ namespace CybeZo
         /// <param name="testDef"></param>
         public void ReplaceOriginalSettings(TestDef testDef)
         {
-            string temp;
             if (bDoRestore)
             {
                 if (testDef.bIsDsa == false)
@@ -190,34 +189,29 @@ namespace CybeZo
                     int k = 0;
                     for (k = 0; sListS[k] != null; k++)
                         {
-                            temp = sListS[k];
-                            Snd(temp, 100);
+                            Snd(sListS[k], 100);
                             RcvToPrompt();
                         }
                     // The scan-group list is replayed only on the non-DSA branch, matching where
                     // it was captured.
                     for (k = 0; sListSG1[k] != null; k++)
                     {
-                        temp = sListSG1[k];
-                        Snd(temp, 100);
+                        Snd(sListSG1[k], 100);
                         RcvToPrompt();
                     }
                     for (k = 0; sListC[k] != null; k++)
                         {
-                            temp = sListC[k];
-                            Snd(temp, 100);
+                            Snd(sListC[k], 100);
                             RcvToPrompt();
                         }
                     for (k = 0; sListI[k] != null; k++)
                         {
-                            temp = sListI[k];
-                            Snd(temp, 100);
+                            Snd(sListI[k], 100);
                             RcvToPrompt();
                         }
                     for (k = 0; sListD[k] != null; k++)
                         {
-                            temp = sListD[k];
-                            Snd(temp, 100);
+                            Snd(sListD[k], 100);
                             RcvToPrompt();
                         }
                 }
@@ -228,26 +222,22 @@ namespace CybeZo
                     int k = 0;
                     for (k = 0; sListS[k] != null; k++)
                         {
-                            temp = sListS[k];
-                            Snd(temp, 100);
+                            Snd(sListS[k], 100);
                         }
                     for (k = 0; sListC[k] != null; k++)
                         {
-                            temp = sListC[k];
-                            Snd(temp, 100);
+                            Snd(sListC[k], 100);
                         }
                     for (k = 0; sListI[k] != null; k++)
                         {
-                            temp = sListI[k];
-                            Snd(temp, 100);
+                            Snd(sListI[k], 100);
                         }
                     // Matches the DSA-PTP-only capture in GetOriginalSettings.
                     if (testDef.sDevType == "DSA-PTP")
                     {
                         for (k = 0; sListPtp[k] != null; k++)
                         {
-                            temp = sListPtp[k];
-                            Snd(temp, 100);
+                            Snd(sListPtp[k], 100);
                         }
                     }
                 }
@@ -742,7 +732,6 @@ namespace CybeZo
         /// <param name="testDef"></param>
         public bool MakeTempTable(int devNum, StepGen stepGen, TestDef testDef, ActionProgress prog, bool[,] bDsaTdBlank)
         {
-            LeastSq lea = new LeastSq();
             int t = 0, r = 0, p = 0, int3 = 0;
             int k1, j = 0;
 

@@ -303,8 +303,7 @@ namespace CybeZo
 
 			if ( ovenDef.sModBus == "True" )
 			{
-				fTemp = GetTempModBus( );
-				return fTemp;
+				return GetTempModBus( );
 			}
 
 			Snd( ovenDef.sReadTemp );
@@ -404,13 +403,10 @@ namespace CybeZo
 		/// </summary>
 		private string[] Rcv( int nNumLines )
 		{
-			int RcvLen;
-			string s4 = string.Empty;
 			string[] s5 = new string[600];
 			string[] s6 = new string[600];
 			int ls;
 
-			RcvLen = 0;
 			if ( nNumLines > 100 )
 			{
 				nNumLines = 100;

@@ -122,11 +122,11 @@ namespace CybeZo
         /// </summary>
         public void RunV2(CalPressPoint[] cpp, int cppLen, string[,] modSn, bool bAr, string sDir, string sType, ref List<string> lstFile)
         {
-            var d = default(Int32);
-            for (d = 0; (d < cppLen); d = (d + 1))
+            Int32 d;
+            for (d = 0; d < cppLen; d++)
             {
                 string e;
-                string g, filename, instype="";
+                string g, filename;
                 // startPoint is the 1-based line number of the first channel row under each point
                 // line. The seven header lines plus the first point line fill lines 1 to 8, so the
                 // first channel row is line 9.
