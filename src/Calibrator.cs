@@ -770,19 +770,19 @@ namespace CybeZo
             }
             fAvg = fAvg / nGood;
             float fStbl = Convert.ToSingle(calDef.sNpr) * Convert.ToSingle(calDef.sStab) / 100;
-            float fHnnErr = fAvg + Math.Abs(fStbl);
-            float fLnnErr = fAvg - Math.Abs(fStbl);
+            float fHiLimit = fAvg + Math.Abs(fStbl);
+            float fLoLimit = fAvg - Math.Abs(fStbl);
             for (int i = 0; i < nSampLen; i++)
             {
-                if (fSamples[i] > fHnnErr)
+                if (fSamples[i] > fHiLimit)
                 {
                     bError = true;
-                    fileSupport.ErrorLog("CAL", "Sample above limit  Sample " + i.ToString() + " Data " + fSamples[i].ToString()  + " Hi Limit " + fHnnErr.ToString() + " Target " + fTgtPress.ToString() + " Avg Press " + fAvg.ToString() + " StabPress " + fStbl.ToString());
+                    fileSupport.ErrorLog("CAL", "Sample above limit  Sample " + i.ToString() + " Data " + fSamples[i].ToString()  + " Hi Limit " + fHiLimit.ToString() + " Target " + fTgtPress.ToString() + " Avg Press " + fAvg.ToString() + " StabPress " + fStbl.ToString());
                 }
-                if (fSamples[i] < fLnnErr)
+                if (fSamples[i] < fLoLimit)
                 {
                     bError = true;
-                    fileSupport.ErrorLog("CAL", "Sample below limit  Sample " + i.ToString() + " Data " + fSamples[i].ToString() + " Lo Limit " + fLnnErr.ToString() + " Target " + fTgtPress.ToString() + " Avg Press " + fAvg.ToString() + " StabPress " + fStbl.ToString());
+                    fileSupport.ErrorLog("CAL", "Sample below limit  Sample " + i.ToString() + " Data " + fSamples[i].ToString() + " Lo Limit " + fLoLimit.ToString() + " Target " + fTgtPress.ToString() + " Avg Press " + fAvg.ToString() + " StabPress " + fStbl.ToString());
                 }
             }
             return fAvg;

@@ -34,23 +34,23 @@ namespace CybeZo
 			//Take care of it if command target is calibrator
 			if(doDef.sCmdTarget == "Calibrator")
 			{
-				CalDef CalY = new CalDef();
+				CalDef calDef = new CalDef();
 				fileSupport.Log("DOD", "Cal Def  " + sBaseDir + "\\" + doDef.sCalDef);
-				SetUpCal setUpCalY = new SetUpCal();
+				SetUpCal setUpCal = new SetUpCal();
 				// If the cal file cannot be read, return before a Calibrator is created, so
 				// nothing needs closing.
-				if(!setUpCalY.ReadFile(sBaseDir + "\\" + doDef.sCalDef, CalY, ref sMsg))
+				if(!setUpCal.ReadFile(sBaseDir + "\\" + doDef.sCalDef, calDef, ref sMsg))
 				{
 					return false;
 				}
-				Calibrator calibratorY = new Calibrator(fileSupport, prog, sBaseDir + "\\" + doDef.sCalDef, 
+				Calibrator calibrator = new Calibrator(fileSupport, prog, sBaseDir + "\\" + doDef.sCalDef, 
                     testDef, dev, unit, true);
 				//check if cal file is manual cal
-				if(!calibratorY.IsMan())
+				if(!calibrator.IsMan())
 				{
-					fileSupport.Log("DOD", "Cal sComm  " + CalY.sComm);
+					fileSupport.Log("DOD", "Cal sComm  " + calDef.sComm);
 					bManCal = false;
-					if(CalY.sComm == "Serial")
+					if(calDef.sComm == "Serial")
 					{
 						// Twelve outputs are numbered 1 to 12 in the command. Entries other than
 						// "0" or "1" leave that output unchanged.
@@ -61,14 +61,14 @@ namespace CybeZo
 								if(doDef.sCalModeDout[i] == "1")
 								{
 									string sOut = "EC " + (i + 1).ToString() + " Y";
-									calibratorY.Snd(sOut, 200, true);
-									calibratorY.Rcv();
+									calibrator.Snd(sOut, 200, true);
+									calibrator.Rcv();
 								}
 								else if(doDef.sCalModeDout[i] == "0")
 								{
 									string sOut = "EC " + (i + 1).ToString() + " N";
-									calibratorY.Snd(sOut, 200, true);
-									calibratorY.Rcv();
+									calibrator.Snd(sOut, 200, true);
+									calibrator.Rcv();
 								}
 							}
 							else
@@ -76,14 +76,14 @@ namespace CybeZo
 								if(doDef.sPuModeDout[i] == "0")
 								{
 									string sOut = "EC " + (i + 1).ToString() + " N";
-									calibratorY.Snd(sOut, 200, true);
-									calibratorY.Rcv();
+									calibrator.Snd(sOut, 200, true);
+									calibrator.Rcv();
 								}
 								if(doDef.sPuModeDout[i] == "1")
 								{
 									string sOut = "EC " + (i + 1).ToString() + " Y";
-									calibratorY.Snd(sOut, 200, true);
-									calibratorY.Rcv();
+									calibrator.Snd(sOut, 200, true);
+									calibrator.Rcv();
 								}
 							}
 						}
@@ -93,7 +93,7 @@ namespace CybeZo
 						fileSupport.ErrorLog("DOD", "Device interface not supported for control commands");
 						// Close the calibrator before the early return, because the normal close
 						// is bypassed.
-						calibratorY.Close();
+						calibrator.Close();
 						return false;
 					}
 				}
@@ -105,7 +105,7 @@ namespace CybeZo
 					// for it alone.
 					bManCal = true;
 				}
-				calibratorY.Close();
+				calibrator.Close();
 			}
 
 			//Take care of it if command target is rad/encl/dsm
@@ -333,7 +333,7 @@ namespace CybeZo
 		public string[] Rcv()
 		{
 			string[] rData = new string[10000];
-			string[] nRet = new string[10000];
+			string[] sLines = new string[10000];
 
 			//get some data
 
@@ -353,8 +353,8 @@ namespace CybeZo
 				{
 					if (rData[i].Length != 0)
 					{
-						nRet[n] = rData[i];
-						fileSupport.Log("DEV", "Rcv " + nRet[n]);
+						sLines[n] = rData[i];
+						fileSupport.Log("DEV", "Rcv " + sLines[n]);
 						n++;
 					}
 				}
@@ -365,14 +365,14 @@ namespace CybeZo
 				// before the exception.
 				fileSupport.ErrorLog("DEV", "Rcv timeout  Ex " + e.ToString());
 			}
-			return(nRet);
+			return(sLines);
 		}
 
 		//Rcv from ethernet cpm with specefied number of lines, must not exceed 600 lines
 		public string[] Rcv(int nLines)
 		{
 			string[] rData = new string[600];
-			string[] nRet = new string[600];
+			string[] sLines = new string[600];
 			int nRetNdx = 0;
 
 			// Past 600 the caller gets null rather than a partial array.
@@ -401,7 +401,7 @@ namespace CybeZo
 					{
 						if (rData[i].Length != 0)
 						{
-							nRet[nRetNdx] = rData[i];
+							sLines[nRetNdx] = rData[i];
 							fileSupport.Log("DEV", "Rcv " + rData[i]);
 							nRetNdx++;
 						}
@@ -412,7 +412,7 @@ namespace CybeZo
 			{
 				fileSupport.ErrorLog("DEV", "Rcv timeout  Ex " + e.ToString());
 			}
-			return(nRet);
+			return(sLines);
 		}
 	}
 }

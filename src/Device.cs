@@ -606,7 +606,7 @@ namespace CybeZo
         {
             double[] M = new double[10];
             LeastSq lea = new LeastSq();
-            int t = 0, r = 0, int3 = 0;
+            int t = 0, r = 0, c = 0;
             int k1;
             // Sized by the number of temperature points. With only 1 point, X[0] and X[1] are the
             // same, and the fit either returns an error or throws.
@@ -633,25 +633,25 @@ namespace CybeZo
                             for (r = 0; r < stepGen.control.tempPoint[t].nNumRangesPos; r++)
                             {
                                 fileSupport.Log("DEV", "Table channels, stepGen.control.tempPoint[t].cppp[r].point[0].nNumChan " + stepGen.control.tempPoint[t].cppp[r].point[0].nNumChan.ToString());
-                                for (int3 = 0; int3 < stepGen.control.tempPoint[t].cppp[r].point[0].nNumChan; int3++)
+                                for (c = 0; c < stepGen.control.tempPoint[t].cppp[r].point[0].nNumChan; c++)
                                 {
-                                    fileSupport.Log("DEV", "MnB Checking match for  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Table chan=" + int3.ToString() + " Table dev num=" +
-                                        stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].ModuleNum.ToString() + " Table port num=" +
-                                        stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].PortNum.ToString());
-                                    if (stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].DeviceNum == devNum && stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].ModuleNum == 0 &&
-                                        stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].PortNum == k1)
+                                    fileSupport.Log("DEV", "MnB Checking match for  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Table chan=" + c.ToString() + " Table dev num=" +
+                                        stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].ModuleNum.ToString() + " Table port num=" +
+                                        stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].PortNum.ToString());
+                                    if (stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].DeviceNum == devNum && stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].ModuleNum == 0 &&
+                                        stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].PortNum == k1)
                                     {
-                                        fileSupport.Log("DEV", "MnB Found match for  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Table chan=" + int3.ToString() + " Table dev num=" +
-                                            stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].ModuleNum.ToString() + " Table port num=" +
-                                            stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].PortNum.ToString());
+                                        fileSupport.Log("DEV", "MnB Found match for  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Table chan=" + c.ToString() + " Table dev num=" +
+                                            stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].ModuleNum.ToString() + " Table port num=" +
+                                            stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].PortNum.ToString());
                                         // The reading is truncated to a whole number of counts
                                         // before it is stored as a float.
-                                        lTemp[k1, t] = (long)stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].fTemp;
+                                        lTemp[k1, t] = (long)stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].fTemp;
                                         fTemp[k1, t] = lTemp[k1,t];
                                         ftenTemp[k1, t] = stepGen.control.tempPoint[t].fTargetTemp;
-                                        fileSupport.Log("DEV", "MnB Found match for  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Table chan=" + int3.ToString() +
-                                            " Table dev num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].ModuleNum.ToString()  + 
-                                            " Table port num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[int3].PortNum.ToString() + " Counts " + lTemp[k1,t].ToString() + " Temp " + ftenTemp[k1,t].ToString());
+                                        fileSupport.Log("DEV", "MnB Found match for  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Table chan=" + c.ToString() +
+                                            " Table dev num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].ModuleNum.ToString()  + 
+                                            " Table port num=" + stepGen.control.tempPoint[t].cppp[r].point[0].channel[c].PortNum.ToString() + " Counts " + lTemp[k1,t].ToString() + " Temp " + ftenTemp[k1,t].ToString());
                                     }
                                 }
                             }
@@ -659,7 +659,7 @@ namespace CybeZo
                     }
                     catch (Exception ex)
                     {
-                        fileSupport.Log("DEV", " Error report  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Table chan=" + int3.ToString());
+                        fileSupport.Log("DEV", " Error report  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Table chan=" + c.ToString());
                         fileSupport.Log("DEV", "Error filling temperature tables Ex " + ex.ToString());
                     }
                 }
@@ -732,7 +732,7 @@ namespace CybeZo
         /// <param name="testDef"></param>
         public bool MakeTempTable(int devNum, StepGen stepGen, TestDef testDef, ActionProgress prog, bool[,] bDsaTdBlank)
         {
-            int t = 0, r = 0, p = 0, int3 = 0;
+            int t = 0, r = 0, p = 0, c = 0;
             int k1, j = 0;
 
             // Every slot is cleared because the writers stop at the first null. Stale lines left
@@ -774,26 +774,26 @@ namespace CybeZo
                                     {
                                         {
                                             fileSupport.Log("DEV", "Table channels, stepGen.control.tempPoint[t].cppp[r].point[p].nNumChan " + stepGen.control.tempPoint[t].cppp[r].point[p].nNumChan.ToString());
-                                            for (int3 = 0; int3 < stepGen.control.tempPoint[t].cppp[r].point[p].nNumChan; int3++)
+                                            for (c = 0; c < stepGen.control.tempPoint[t].cppp[r].point[p].nNumChan; c++)
                                             {
                                                 fileSupport.Log("DEV", "TempTab Checking match for  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Point=" + p.ToString() + " Target Press " + stepGen.control.tempPoint[t].cppp[r].point[p].TargetPress +
-                                                    " Table chan=" + int3.ToString() + " Table dev num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].ModuleNum.ToString() + " Table port num=" +
-                                                    stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].PortNum.ToString());
-                                                if (stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].DeviceNum == devNum && stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].ModuleNum == 0 &&
-                                                    stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].PortNum == k1)
+                                                    " Table chan=" + c.ToString() + " Table dev num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].ModuleNum.ToString() + " Table port num=" +
+                                                    stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].PortNum.ToString());
+                                                if (stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].DeviceNum == devNum && stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].ModuleNum == 0 &&
+                                                    stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].PortNum == k1)
                                                 {
                                                     fileSupport.Log("DEV", "TempTab Found match for  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Point=" + p.ToString() + " Target Press " + stepGen.control.tempPoint[t].cppp[r].point[p].TargetPress +
-                                                        " Table chan=" + int3.ToString() + " Table dev num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].ModuleNum.ToString() + " Table port num=" +
-                                                        stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].PortNum.ToString());
-                                                    lTemp[k1, t] = (long)stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].fTemp;
+                                                        " Table chan=" + c.ToString() + " Table dev num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].ModuleNum.ToString() + " Table port num=" +
+                                                        stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].PortNum.ToString());
+                                                    lTemp[k1, t] = (long)stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].fTemp;
                                                     fTemp[k1, t] = lTemp[k1, t];
                                                     // Unlike MakeMnB, this uses the measured actual
                                                     // temperature rather than the target.
                                                     ftenTemp[k1, t] = stepGen.control.tempPoint[t].fActualTemp;
                                                     fileSupport.Log("DEV", "TempTab Found match for  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() + " Point=" + p.ToString() + " Target Press " + stepGen.control.tempPoint[t].cppp[r].point[p].TargetPress +
-                                                        " Table chan=" + int3.ToString() +
-                                                        " Table dev num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].ModuleNum.ToString() +
-                                                        " Table port num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[int3].PortNum.ToString() + " Counts " + lTemp[k1, t].ToString() + " Temp " + ftenTemp[k1, t].ToString());
+                                                        " Table chan=" + c.ToString() +
+                                                        " Table dev num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].DeviceNum.ToString() + " Table module num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].ModuleNum.ToString() +
+                                                        " Table port num=" + stepGen.control.tempPoint[t].cppp[r].point[p].channel[c].PortNum.ToString() + " Counts " + lTemp[k1, t].ToString() + " Temp " + ftenTemp[k1, t].ToString());
                                                 }
                                             }
                                         }
@@ -805,7 +805,7 @@ namespace CybeZo
                     catch (Exception ex)
                     {
                         fileSupport.Log("DEV", " Error report  Dev num=" + devNum.ToString() + " Device chan=" + k1.ToString() + " Temp=" + t.ToString() + " Range=" + r.ToString() +
-                             " Point=" + p.ToString() + " Table chan=" + int3.ToString());
+                             " Point=" + p.ToString() + " Table chan=" + c.ToString());
                         fileSupport.Log("DEV", "Error filling temperature tables Ex " + ex.ToString());
                     }
                 }
@@ -855,8 +855,8 @@ namespace CybeZo
                 ModDef mod = new ModDef();
                 string sType = "";
 
-                bool bRit = sMod.ReadFile(fnam2, mod, ref sError, ref sMsg);
-                fileSupport.Log("DEV", "1 Num Temps msg " + sMsg + " Error msg " + sError + " Ret val " + bRit.ToString());
+                bool bRet = sMod.ReadFile(fnam2, mod, ref sError, ref sMsg);
+                fileSupport.Log("DEV", "1 Num Temps msg " + sMsg + " Error msg " + sError + " Ret val " + bRet.ToString());
                 fileSupport.Log("DEV", "Has69Temps " + mod.s69Temps + " int value " + Convert.ToInt16(mod.s69Temps));
                 sType = mod.sType;
                 fdat = baseDir.sBaseDataPath + @"\" + sType + "_" + testDef.sSerNum[devNum] + ".dat";
@@ -913,7 +913,7 @@ namespace CybeZo
                     writer.WriteLine(sListN[k1]);
                 }
 
-                int j8 = 0, j9 = 0, k2 = 0, int3 = 0;
+                int j8 = 0, j9 = 0, k2 = 0, c = 0;
 
                 for (j8 = 0; j8 < stepGen.control.nNumTempPts; j8++)   // for each temperature plane
                 {
@@ -921,16 +921,16 @@ namespace CybeZo
                     {
                         for (k2 = 0; k2 < stepGen.control.tempPoint[j8].cppn[j9].nNumPts; k2++) // for each point to test step 1
                         {
-                            for (int3 = 0; int3 < stepGen.control.tempPoint[j8].cppn[j9].point[k2].nNumChan; int3++)
+                            for (c = 0; c < stepGen.control.tempPoint[j8].cppn[j9].point[k2].nNumChan; c++)
                             {
-                                if (stepGen.control.tempPoint[j8].cppn[j9].point[k2].channel[int3].DeviceNum == devNum && stepGen.control.tempPoint[j8].cppn[j9].point[k2].channel[int3].ModuleNum == 0)  // if this device and module
+                                if (stepGen.control.tempPoint[j8].cppn[j9].point[k2].channel[c].DeviceNum == devNum && stepGen.control.tempPoint[j8].cppn[j9].point[k2].channel[c].ModuleNum == 0)  // if this device and module
                                 {
-                                    int CountsNew = (int)(stepGen.control.tempPoint[j8].cppn[j9].point[k2].channel[int3].fData);
+                                    int CountsNew = (int)(stepGen.control.tempPoint[j8].cppn[j9].point[k2].channel[c].fData);
                                     // Negative-range pressures are always written as negative
                                     // magnitudes, whatever sign ActPress carries. Positive ranges
                                     // keep their sign.
                                     float fPressNew = -Math.Abs(Convert.ToSingle(stepGen.control.tempPoint[j8].cppn[j9].point[k2].ActPress));
-                                    int iPortNew = (stepGen.control.tempPoint[j8].cppn[j9].point[k2].channel[int3].PortNum);
+                                    int iPortNew = (stepGen.control.tempPoint[j8].cppn[j9].point[k2].channel[c].PortNum);
                                     // The target temperature is truncated to a whole number for
                                     // the INSERT temperature field. For example, 25.7 becomes 25.
                                     int iTempNew = (int)(stepGen.control.tempPoint[j8].fTargetTemp);
@@ -948,13 +948,13 @@ namespace CybeZo
                     {
                         for (k2 = 0; k2 < stepGen.control.tempPoint[j8].cppp[j9].nNumPts; k2++) // for each point to test step 1
                         {
-                            for (int3 = 0; int3 < stepGen.control.tempPoint[j8].cppp[j9].point[k2].nNumChan; int3++)
+                            for (c = 0; c < stepGen.control.tempPoint[j8].cppp[j9].point[k2].nNumChan; c++)
                             {
-                                if (stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[int3].DeviceNum == devNum && stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[int3].ModuleNum == 0)  // if this device and module
+                                if (stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[c].DeviceNum == devNum && stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[c].ModuleNum == 0)  // if this device and module
                                 {
-                                    int CountsNew = (int)(stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[int3].fData);
+                                    int CountsNew = (int)(stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[c].fData);
                                     float fPressNew = Convert.ToSingle(stepGen.control.tempPoint[j8].cppp[j9].point[k2].ActPress);
-                                    int iPortNew = (stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[int3].PortNum);
+                                    int iPortNew = (stepGen.control.tempPoint[j8].cppp[j9].point[k2].channel[c].PortNum);
                                     int iTempNew = (int)(stepGen.control.tempPoint[j8].fTargetTemp);
                                     sMsg = @"INSERT " + iTempNew.ToString() + " " + iPortNew.ToString() + " " + fPressNew.ToString("N5") + " " + CountsNew.ToString() + " M";
                                     fileSupport.Log("DEV", "Adding pos line to insert file " + sMsg);
@@ -967,11 +967,11 @@ namespace CybeZo
 
                 // Blank channels get a single INSERT at temperature 0 and pressure 0, with counts
                 // -32768.
-                for (int int8 = 0; int8 < 16; int8++)
+                for (k1 = 0; k1 < 16; k1++)
                 {
-                    if (bDsaTdBlank[devNum, int8])
+                    if (bDsaTdBlank[devNum, k1])
                     {
-                        sMsg = @"INSERT 0 " + int8.ToString() + " 0 -32768 M";
+                        sMsg = @"INSERT 0 " + k1.ToString() + " 0 -32768 M";
                         fileSupport.Log("DEV", "Adding blank line to insert file " + sMsg);
                         writer.WriteLine(sMsg);
                     }

@@ -28,7 +28,7 @@ namespace CybeZo
         int nLoopCnt;
         string sError;
         /// <summary>
-        /// Not referenced in the shown code.
+        /// Not referenced in this class.
         /// </summary>
         char[] sc = {' '};
         Thread workThread;

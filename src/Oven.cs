@@ -352,14 +352,14 @@ namespace CybeZo
 
 					// Network commands end with a carriage return only; serial commands use the
 					// line ending from the definition file.
-					Byte[] Char = System.Text.Encoding.ASCII.GetBytes( SndStr + '\r' );
+					Byte[] data = System.Text.Encoding.ASCII.GetBytes( SndStr + '\r' );
 
 					try
 					{
 						// Send the message to the connected TcpServer. 
 						if ( s != null )
 						{
-							s.Write( Char, 0, Char.Length );
+							s.Write( data, 0, data.Length );
 							if ( sndDelay != 0 )
 							{
 								Thread.Sleep( sndDelay );
@@ -403,9 +403,9 @@ namespace CybeZo
 		/// </summary>
 		private string[] Rcv( int nNumLines )
 		{
-			string[] s5 = new string[600];
-			string[] s6 = new string[600];
-			int ls;
+			string[] sLines = new string[600];
+			string[] sSplits = new string[600];
+			int nLines;
 
 			if ( nNumLines > 100 )
 			{
@@ -423,18 +423,18 @@ namespace CybeZo
 						int i = s.Read( rByte, 0, 4000 );
 						// One read takes whatever has arrived; '>' and ';' also split, so a prompt
 						// or separator never reaches a value.
-						s6 = System.Text.Encoding.ASCII.GetString( rByte, 0, i ).Split( "\r\n>;".ToCharArray(), StringSplitOptions.RemoveEmptyEntries );
-						ls = 0;
-						for ( int j = 0; j < s6.Length; j++ )
+						sSplits = System.Text.Encoding.ASCII.GetString( rByte, 0, i ).Split( "\r\n>;".ToCharArray(), StringSplitOptions.RemoveEmptyEntries );
+						nLines = 0;
+						for ( int j = 0; j < sSplits.Length; j++ )
 						{
-							if ( s6[ j ].Length != 0 )
+							if ( sSplits[ j ].Length != 0 )
 							{
-								s5[ ls ] = s6[ j ];
-								fileSupport.Log( "OVEN", "Rcv " + s5[ ls ] );
-								ls = ls + 1;
+								sLines[ nLines ] = sSplits[ j ];
+								fileSupport.Log( "OVEN", "Rcv " + sLines[ nLines ] );
+								nLines = nLines + 1;
 							}
 						}
-						return s5;
+						return sLines;
 					}
 					catch ( Exception error )
 					{
@@ -458,10 +458,10 @@ namespace CybeZo
 						{
 							// Besides whitespace, XON and XOFF flow control characters are
 							// trimmed.
-							s5[ i ] = sp.ReadLine().Trim( new char[] { '\r', '\n', ' ', '\x13', '\x11' } );
-							fileSupport.Log( "OVEN", "Received from serial port " + s5[ i ] );
+							sLines[ i ] = sp.ReadLine().Trim( new char[] { '\r', '\n', ' ', '\x13', '\x11' } );
+							fileSupport.Log( "OVEN", "Received from serial port " + sLines[ i ] );
 						}
-						return s5;
+						return sLines;
 					}
 					catch ( Exception error )
 					{

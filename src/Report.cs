@@ -86,10 +86,10 @@ namespace CybeZo
                     }
                     for (k = 0; k < cpp[d].point[j].nNumChan; k++)
                     {
-                        Int32 Mod = cpp[d].point[j].channel[k].DeviceNum;
-                        Int32 Chan = cpp[d].point[j].channel[k].ModuleNum;
+                        Int32 Dev = cpp[d].point[j].channel[k].DeviceNum;
+                        Int32 Mod = cpp[d].point[j].channel[k].ModuleNum;
                         // modSn is indexed by DeviceNum first and ModuleNum second.
-                        String Sn = modSn[Mod, Chan];
+                        String Sn = modSn[Dev, Mod];
                         // The port number is written 1-based.
                         wr.WriteLine("1 0 " + Sn + " " + ((cpp[d].point[j].channel[k].PortNum) + 1).ToString() + " " + cpp[d].point[j].channel[k].fData.ToString());
                     }
@@ -212,9 +212,9 @@ namespace CybeZo
                     }
                     for (k = 0; k < cpp[d].point[j].nNumChan; k++)
                     {
-                        Int32 Mod = cpp[d].point[j].channel[k].DeviceNum;
-                        Int32 Chan = cpp[d].point[j].channel[k].ModuleNum;
-                        String Sn = modSn[Mod, Chan];
+                        Int32 Dev = cpp[d].point[j].channel[k].DeviceNum;
+                        Int32 Mod = cpp[d].point[j].channel[k].ModuleNum;
+                        String Sn = modSn[Dev, Mod];
                         // The five fields per row are serial, 1-based port, device reading, fFsp
                         // and fTol. MakeGroupReport treats a row with only three fields as having
                         // no tolerance.
@@ -593,40 +593,40 @@ namespace CybeZo
                 Array.Sort<Int16, Int64>(mr.nChan, mr.nNdx, 0, (Int32)mr.nNumPts);
                 ModuleReport sortedMr = new ModuleReport();
                 sortedMr.nNumPts = mr.nNumPts;
-                for (Int64 sCount = 0; sCount < sortedMr.nNumPts; sCount++)
+                for (Int64 nCount = 0; nCount < sortedMr.nNumPts; nCount++)
                 {
-                    sortedMr.nMod[sCount] = mr.nMod[mr.nNdx[sCount]];
-                    sortedMr.nChan[sCount] = mr.nChan[sCount];
-                    sortedMr.fRange[sCount] = mr.fRange[mr.nNdx[sCount]];
-                    sortedMr.fAppPress[sCount] = mr.fAppPress[mr.nNdx[sCount]];
-                    sortedMr.fDevPress[sCount] = mr.fDevPress[mr.nNdx[sCount]];
-                    sortedMr.fDeltaPress[sCount] = mr.fDeltaPress[mr.nNdx[sCount]];
-                    sortedMr.fPctErr[sCount] = mr.fPctErr[mr.nNdx[sCount]];
-                    sortedMr.fPctErrAbs[sCount] = mr.fPctErrAbs[mr.nNdx[sCount]];
-                    sortedMr.fFsp[sCount] = mr.fFsp[mr.nNdx[sCount]];
-                    sortedMr.fTol[sCount] = mr.fTol[mr.nNdx[sCount]];
-                    sortedMr.bPass[sCount] = mr.bPass[mr.nNdx[sCount]];
-                    sortedMr.bHaveTol[sCount] = mr.bHaveTol[mr.nNdx[sCount]];
-                    sortedMr.nNdx[sCount] = mr.nNdx[sCount];
+                    sortedMr.nMod[nCount] = mr.nMod[mr.nNdx[nCount]];
+                    sortedMr.nChan[nCount] = mr.nChan[nCount];
+                    sortedMr.fRange[nCount] = mr.fRange[mr.nNdx[nCount]];
+                    sortedMr.fAppPress[nCount] = mr.fAppPress[mr.nNdx[nCount]];
+                    sortedMr.fDevPress[nCount] = mr.fDevPress[mr.nNdx[nCount]];
+                    sortedMr.fDeltaPress[nCount] = mr.fDeltaPress[mr.nNdx[nCount]];
+                    sortedMr.fPctErr[nCount] = mr.fPctErr[mr.nNdx[nCount]];
+                    sortedMr.fPctErrAbs[nCount] = mr.fPctErrAbs[mr.nNdx[nCount]];
+                    sortedMr.fFsp[nCount] = mr.fFsp[mr.nNdx[nCount]];
+                    sortedMr.fTol[nCount] = mr.fTol[mr.nNdx[nCount]];
+                    sortedMr.bPass[nCount] = mr.bPass[mr.nNdx[nCount]];
+                    sortedMr.bHaveTol[nCount] = mr.bHaveTol[mr.nNdx[nCount]];
+                    sortedMr.nNdx[nCount] = mr.nNdx[nCount];
                 }
                 // Copies the channel-sorted rows back into mr, so the grouping below sees them in
                 // channel order.
                 mr.nNumPts = sortedMr.nNumPts;
-                for (int sCount = 0; sCount < sortedMr.nNumPts; sCount++)
+                for (int nCount = 0; nCount < sortedMr.nNumPts; nCount++)
                 {
-                    mr.nMod[sCount] = sortedMr.nMod[sCount];
-                    mr.nChan[sCount] = sortedMr.nChan[sCount];
-                    mr.fRange[sCount] = sortedMr.fRange[sCount];
-                    mr.fAppPress[sCount] = sortedMr.fAppPress[sCount];
-                    mr.fDevPress[sCount] = sortedMr.fDevPress[sCount];
-                    mr.fDeltaPress[sCount] = sortedMr.fDeltaPress[sCount];
-                    mr.fPctErr[sCount] = sortedMr.fPctErr[sCount];
-                    mr.fPctErrAbs[sCount] = sortedMr.fPctErrAbs[sCount];
-                    mr.fFsp[sCount] = sortedMr.fFsp[sCount];
-                    mr.fTol[sCount] = sortedMr.fTol[sCount];
-                    mr.bPass[sCount] = sortedMr.bPass[sCount];
-                    mr.bHaveTol[sCount] = sortedMr.bHaveTol[sCount];
-                    mr.nNdx[sCount] = sortedMr.nNdx[sCount];
+                    mr.nMod[nCount] = sortedMr.nMod[nCount];
+                    mr.nChan[nCount] = sortedMr.nChan[nCount];
+                    mr.fRange[nCount] = sortedMr.fRange[nCount];
+                    mr.fAppPress[nCount] = sortedMr.fAppPress[nCount];
+                    mr.fDevPress[nCount] = sortedMr.fDevPress[nCount];
+                    mr.fDeltaPress[nCount] = sortedMr.fDeltaPress[nCount];
+                    mr.fPctErr[nCount] = sortedMr.fPctErr[nCount];
+                    mr.fPctErrAbs[nCount] = sortedMr.fPctErrAbs[nCount];
+                    mr.fFsp[nCount] = sortedMr.fFsp[nCount];
+                    mr.fTol[nCount] = sortedMr.fTol[nCount];
+                    mr.bPass[nCount] = sortedMr.bPass[nCount];
+                    mr.bHaveTol[nCount] = sortedMr.bHaveTol[nCount];
+                    mr.nNdx[nCount] = sortedMr.nNdx[nCount];
                 }
 
                 List<Int16> ModuleChannelList = new List<Int16>();

@@ -484,18 +484,16 @@ namespace CybeZo
             char[] delimiters = { ',' };
             // Dwell time and stability count as required only while enabled. Manual types disable
             // them, so they may be left empty for those types.
-            bool Periods_isEmpty = txtDwellTime.Enabled == true && txtDwellTime.Text == "";
-            bool Sps_isEmpty = txtStability.Enabled == true && txtStability.Text == "";
-            // Despite its name, this flag is true when the field has text. The negation below
-            // therefore reports Max Module Pressure whenever it is empty, whether or not it is
-            // enabled.
-            bool Mmp_isEmpty = txtMmp.Text != "";
+            bool bDwellTimeEmpty = txtDwellTime.Enabled == true && txtDwellTime.Text == "";
+            bool bStabilityEmpty = txtStability.Enabled == true && txtStability.Text == "";
+            // Max Module Pressure is reported whenever it is empty, whether or not it is enabled.
+            bool bMmpEmpty = txtMmp.Text == "";
             // Each entry ends in a newline and then a comma. Splitting on the comma yields one
             // line per entry, and RemoveEmptyEntries drops the piece after the final comma. For
             // example, "Dwell Time in Seconds\n,Stability Percentage\n," becomes two entries.
-            if (Periods_isEmpty) sReturn += "Dwell Time in Seconds\n,";
-            if (Sps_isEmpty) sReturn += "Stability Percentage\n,";
-            if (!Mmp_isEmpty) sReturn += "Max Module Pressure\n,";
+            if (bDwellTimeEmpty) sReturn += "Dwell Time in Seconds\n,";
+            if (bStabilityEmpty) sReturn += "Stability Percentage\n,";
+            if (bMmpEmpty) sReturn += "Max Module Pressure\n,";
             // null, not an empty array, signals that all required fields are filled. Both callers
             // test for null.
             if (sReturn != "") return sReturn.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
@@ -651,11 +649,11 @@ namespace CybeZo
         public void Open()
         {
             string sErrorMsg = "";
-            OpenFileDialog saveFileDialog1 = new OpenFileDialog { Filter = "Calibrator Definition Files (*.cd)|*.cd" };
+            OpenFileDialog openFileDialog1 = new OpenFileDialog { Filter = "Calibrator Definition Files (*.cd)|*.cd" };
 
-            if (saveFileDialog1.ShowDialog() == DialogResult.OK)
+            if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
-                if (ReadFile(saveFileDialog1.FileName, calDef, ref sErrorMsg))
+                if (ReadFile(openFileDialog1.FileName, calDef, ref sErrorMsg))
                 {
                     SetControls(calDef);
                     // Loading itself fires change handlers, so the flag is cleared afterwards.

@@ -119,8 +119,8 @@ namespace CybeZo
                         // already shown, so modDef holds every module. Only the tree entry is
                         // skipped for duplicates.
                         modDef[dev, ch] = new ModDef();
-                        string sModSn = "";
-                        if (!setUpMod.ReadFile(sBaseDir + testDef.sModFileName[dev, ch], modDef[dev, ch], ref sErrorMsg, ref sModSn))
+                        string sMsg = "";
+                        if (!setUpMod.ReadFile(sBaseDir + testDef.sModFileName[dev, ch], modDef[dev, ch], ref sErrorMsg, ref sMsg))
                         {
                             TreeNode tn = new TreeNode();
                             tn.Name = "mdNode";
@@ -129,19 +129,19 @@ namespace CybeZo
                             treeView1.ExpandAll();
                             return;
                         }
-                        bool bMatch = true;
+                        bool bUnique = true;
                         for (int u = 0; u < nNumUsedMods; u++)
                         {
                             if (sUsedModFileNames[u] == sBaseDir + testDef.sModFileName[dev, ch])
                             {
-                                bMatch = false;
+                                bUnique = false;
                                 Console.WriteLine("Not unique " + sBaseDir + testDef.sModFileName[dev, ch]);
                                 break;
                             }
                         }
                         // Ports of a module file that was already listed are not walked again,
                         // because they would show up under its first tree node.
-                        if (bMatch)
+                        if (bUnique)
                         {
                             Console.WriteLine("Found unique " + sBaseDir + testDef.sModFileName[dev, ch]);
 
@@ -174,16 +174,16 @@ namespace CybeZo
                                     // Port and calibration names are deduplicated across all
                                     // modules, so a port file shared by two modules appears only
                                     // under the first one.
-                                    bool bMatchP = true;
+                                    bool bUniqueP = true;
                                     for (int u = 0; u < nNumUsedPorts; u++)
                                     {
                                         if (sUsedPortFileNames[u] == sBaseDir + modDef[dev, ch].sPortFileNames[port])
                                         {
-                                            bMatchP = false;
+                                            bUniqueP = false;
                                             break;
                                         }
                                     }
-                                    if (bMatchP)
+                                    if (bUniqueP)
                                     {
                                         Console.WriteLine("Found unique port " + sBaseDir + modDef[dev, ch].sPortFileNames[port]);
 
@@ -211,16 +211,16 @@ namespace CybeZo
                                             }
                                             // Negative and positive calibration files share one
                                             // list, so a file used for both sides is shown once.
-                                            bool bMatchC = true;
+                                            bool bUniqueC = true;
                                             for (int u = 0; u < nNumUsedCals; u++)
                                             {
                                                 if (sUsedCalFileNames[u] == sBaseDir + portDef[dev, ch, port].sNegCalFileName)
                                                 {
-                                                    bMatchC = false;
+                                                    bUniqueC = false;
                                                     break;
                                                 }
                                             }
-                                            if (bMatchC)
+                                            if (bUniqueC)
                                             {
                                                 Console.WriteLine("Found unique cal a " + sBaseDir + portDef[dev, ch, port].sNegCalFileName);
 
@@ -248,16 +248,16 @@ namespace CybeZo
                                                 treeView1.ExpandAll();
                                                 return;
                                             }
-                                            bool bMatchC = true;
+                                            bool bUniqueC = true;
                                             for (int u = 0; u < nNumUsedCals; u++)
                                             {
                                                 if (sUsedCalFileNames[u] == sBaseDir + portDef[dev, ch, port].sPosCalFileName)
                                                 {
-                                                    bMatchC = false;
+                                                    bUniqueC = false;
                                                     break;
                                                 }
                                             }
-                                            if (bMatchC)
+                                            if (bUniqueC)
                                             {
                                                 Console.WriteLine("Found unique cal b " + sBaseDir + portDef[dev, ch, port].sPosCalFileName);
 
@@ -293,17 +293,17 @@ namespace CybeZo
                     treeView1.ExpandAll();
                     return;
                 }
-                bool bMatch = true;
+                bool bUnique = true;
                 for (int u = 0; u < nNumUsedDoDefs; u++)
                 {
                     if (sUsedDoDefFileNames[u] == sBaseDir + testDef.sDoDef)
                     {
-                        bMatch = false;
+                        bUnique = false;
                         Console.WriteLine("Not unique " + sBaseDir + testDef.sDoDef);
                         break;
                     }
                 }
-                if (bMatch)
+                if (bUnique)
                 {
                     Console.WriteLine("Found unique " + sBaseDir + testDef.sDoDef);
 
@@ -322,16 +322,16 @@ namespace CybeZo
                         Console.WriteLine("Reading do cal file " + sBaseDir + doDef.sCalDef);
                         sErrorMsg = sBaseDir + doDef.sCalDef;
 
-                        bool bMatchC = true;
+                        bool bUniqueC = true;
                         for (int u = 0; u < nNumUsedCals; u++)
                         {
                             if (sUsedCalFileNames[u] == sBaseDir + doDef.sCalDef)
                             {
-                                bMatchC = false;
+                                bUniqueC = false;
                                 break;
                             }
                         }
-                        if (bMatchC)
+                        if (bUniqueC)
                         {
                             Console.WriteLine("Found unique cal c " + sBaseDir + doDef.sCalDef);
 
@@ -364,17 +364,17 @@ namespace CybeZo
                     treeView1.ExpandAll();
                     return;
                 }
-                bool bMatch = true;
+                bool bUnique = true;
                 for (int u = 0; u < nNumUsedDoDefs; u++)
                 {
                     if (sUsedDoDefFileNames[u] == sBaseDir + testDef.sDoDef2)
                     {
-                        bMatch = false;
+                        bUnique = false;
                         Console.WriteLine("Not unique " + sBaseDir + testDef.sDoDef2);
                         break;
                     }
                 }
-                if (bMatch)
+                if (bUnique)
                 {
                     Console.WriteLine("Found 2 unique " + sBaseDir + testDef.sDoDef2);
 
@@ -391,16 +391,16 @@ namespace CybeZo
                         Console.WriteLine("Reading do cal file " + sBaseDir + doDef.sCalDef);
                         sErrorMsg = sBaseDir + doDef.sCalDef;
 
-                        bool bMatchC = true;
+                        bool bUniqueC = true;
                         for (int u = 0; u < nNumUsedCals; u++)
                         {
                             if (sUsedCalFileNames[u] == sBaseDir + doDef.sCalDef)
                             {
-                                bMatchC = false;
+                                bUniqueC = false;
                                 break;
                             }
                         }
-                        if (bMatchC)
+                        if (bUniqueC)
                         {
                             // For the second output definition, only the file's presence is
                             // checked, not its contents.

@@ -82,8 +82,8 @@ namespace CybeZo
                     {
                         fileSupport.Log("FILE", "Reading module " + sBaseDir + testDef.sModFileName[dev, ch] + " " + dev.ToString() + " " + ch.ToString());
                         modDef[dev, ch] = new ModDef();
-                        string sModSn = "";
-                        if (!setUpMod.ReadFile(sBaseDir + testDef.sModFileName[dev, ch], modDef[dev, ch], ref sErrorMgs, ref sModSn))
+                        string sMsg = "";
+                        if (!setUpMod.ReadFile(sBaseDir + testDef.sModFileName[dev, ch], modDef[dev, ch], ref sErrorMgs, ref sMsg))
                         {
                             return false;
                         }

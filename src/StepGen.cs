@@ -108,9 +108,9 @@ namespace CybeZo
                 prog.Status("Reading Module " + testDef.sModFileName[i, j]);
                 prog.IncPos(5);
                 modDef[i, j] = new ModDef();
-                String throwAway="";
-                bool bModRead = setUpMod.ReadFile(sBaseDir + testDef.sModFileName[i, j], modDef[i, j], ref sErrorMsg, ref throwAway);
-                fileSupport.Log("SGEN", "Num Temps "+throwAway);
+                String sMsg="";
+                bool bModRead = setUpMod.ReadFile(sBaseDir + testDef.sModFileName[i, j], modDef[i, j], ref sErrorMsg, ref sMsg);
+                fileSupport.Log("SGEN", "Num Temps "+sMsg);
                 if (!bModRead) return false;
                 //ReadPort loop
                 for (k = 0; k < 64; k++)
